@@ -1,0 +1,181 @@
+namespace SelsaRo.U8.HR.Performance.Web.BL
+{
+    using System;
+    using System.Data;
+    using System.Data.SqlClient;
+
+    [Serializable]
+    public class PFResult
+    {
+        private string _TableId;
+        private string _TableType;
+        private bool _IsEmpty;
+        private DataTable _ScoreSet;
+
+        public void Check(string checkee)
+        {
+            CheckObject.SetAuditState(this._TableId, this._TableType, checkee, 1);
+        }
+
+        public void Save(string checkee, string score)
+        {
+            CheckObject obj2 = new CheckObject(this._TableId, this._TableType, checkee);
+            if (obj2.bAuditState)
+            {
+                throw new Exception("考评对象【" + obj2.ObjectName + "】的考评结果已审核，不能进行修改!");
+            }
+            string filterExpression = "";
+            if (this._TableType == "1")
+            {
+                filterExpression = "cPsn_Num =" + SqlDb.QuotedStr(checkee);
+            }
+            else
+            {
+                filterExpression = "cDepCode =" + SqlDb.QuotedStr(checkee);
+            }
+            DataRow[] rowArray = this._ScoreSet.Select(filterExpression);
+            foreach (DataRow row in rowArray)
+            {
+                string indexId = row["fk_PK_hr_pf_Indexes"].ToString();
+                string gradeResult = row["vGradeResult"].ToString();
+                SaveToIndexRst(this._TableId, this._TableType, checkee, indexId, gradeResult);
+            }
+            SaveToTotalRst(this._TableId, this._TableType, checkee, score);
+            SqlDb.BatchUpdate(this.ScoreSet, "hr_pf_GradeResult");
+            PFResultSum.UpdateScore(this._TableId, this._TableType, checkee, score);
+        }
+
+        private static void SaveToIndexRst(string tableId, string tableType, string checkee, string index, string score)
+        {
+            string str = "";
+            string str2 = "";
+            string sql = string.Format("SELECT * FROM hr_pf_indexsource WHERE fk_PK_hr_pf_Indexes={0} AND cTableCode LIKE 'hr_pf_totalresult%'", SqlDb.QuotedStr(index));
+            SqlDataReader dataReader = SqlDb.GetDataReader(sql);
+            if (dataReader.Read())
+            {
+                str = dataReader["cTableCode"].ToString();
+                str2 = dataReader["cItemCode"].ToString();
+            }
+            dataReader.Close();
+            if (tableType == "1")
+            {
+                sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cPsn_Num={4}", new object[] { str, str2, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee) });
+            }
+            else
+            {
+                sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cDepCode={4}", new object[] { str, str2, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee) });
+            }
+            SqlDb.Exec(sql);
+        }
+
+        private static void SaveToTotalRst(string tableId, string tableType, string checkee, string score)
+        {
+            string sql;
+            if (tableType == "1")
+            {
+                sql = string.Format("UPDATE hr_pf_TotalResult0001 SET vGatherGrade={0} WHERE fk_PK_hr_pf_PfTable={1} AND cPsn_Num={2}", SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
+            }
+            else
+            {
+                sql = string.Format("UPDATE hr_pf_TotalResult0001 SET vGatherGrade={0} WHERE fk_PK_hr_pf_PfTable={1} AND cDepCode={2}", SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
+            }
+            SqlDb.Exec(sql);
+        }
+
+        public void Sum(string checkee)
+        {
+            Score.CanSum(this._TableId, this._TableType, checkee);
+            string filterExpression = "";
+            if (this._TableType == "1")
+            {
+                filterExpression = "cPsn_Num =" + SqlDb.QuotedStr(checkee);
+            }
+            else
+            {
+                filterExpression = "cDepCode =" + SqlDb.QuotedStr(checkee);
+            }
+            DataRow[] rowArray = this._ScoreSet.Select(filterExpression);
+            foreach (DataRow row in rowArray)
+            {
+                string indexId = row["fk_PK_hr_pf_Indexes"].ToString();
+                float num = Score.GetIndexScore(this._TableId, this._TableType, indexId, checkee);
+                ScoreMode scoreMode = ScoreModeFactory.GetScoreMode(this._TableId, this._TableType, indexId, checkee);
+                string score = scoreMode.ToActualScore(num);
+                row["nGradeResult"] = num;
+                row["vGradeResult"] = score;
+                SaveToIndexRst(this._TableId, this._TableType, checkee, indexId, score);
+            }
+            SqlDb.BatchUpdate(this._ScoreSet, "hr_pf_GradeResult");
+            float num3 = Score.GetCheckeeScore(this._TableId, this._TableType, checkee);
+            PFResultSum.UpdateScore(this._TableId, this._TableType, checkee, num3);
+            ScoreMode mode2 = ScoreModeFactory.GetScoreMode(this._TableId);
+            string str2 = mode2.ToActualScore(num3);
+            SaveToTotalRst(this._TableId, this._TableType, checkee, str2);
+        }
+
+        public string PlanId
+        {
+            get
+            {
+                PfTable table = new PfTable(this._TableId);
+                return table.fk_PK_hr_pf_Plan;
+            }
+        }
+
+        public PfPlan Plan
+        {
+            get
+            {
+                return new PfPlan(this.PlanId);
+            }
+        }
+
+        public string TableId
+        {
+            get
+            {
+                return this._TableId;
+            }
+            set
+            {
+                this._TableId = value;
+            }
+        }
+
+        public string TableType
+        {
+            get
+            {
+                return this._TableType;
+            }
+            set
+            {
+                this._TableType = value;
+            }
+        }
+
+        public bool IsEmpty
+        {
+            get
+            {
+                return this._IsEmpty;
+            }
+            set
+            {
+                this._IsEmpty = value;
+            }
+        }
+
+        public DataTable ScoreSet
+        {
+            get
+            {
+                return this._ScoreSet;
+            }
+            set
+            {
+                this._ScoreSet = value;
+            }
+        }
+    }
+}
