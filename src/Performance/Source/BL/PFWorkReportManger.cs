@@ -5,7 +5,6 @@ using SelsaRo.U8.HR.Performance.BL;
 using UFIDA.U8.HR.Framework;
 using UFIDA.U8.HR.Framework.DbAccess;
 using UFIDA.U8.HR.Framework.Biz;
-using UFIDA.U8.HR.Framework.Config;
 
 namespace SelsaRo.U8.HR.Performance.Web.BL
 {

@@ -4,10 +4,8 @@ using System.Web.Security;
 using System.Data.SqlClient;
 
 using UFIDA.U8.HR.Framework;
-using UFIDA.U8.HR.Framework.Base;
 using UFIDA.U8.HR.Framework.DbAccess;
 using UFIDA.U8.HR.Framework.Biz;
-using UFIDA.U8.HR.Framework.Config;
 using SelsaRo.U8.HR.Performance.BL;
 
 namespace SelsaRo.U8.HR.Performance.Web.BL

@@ -31,6 +31,10 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             dreader.Close();
         }
 
+        public Person(string code, UFIDA.U8.HR.Framework.UserSession us) : this(code)
+        {
+        }
+
         public static Person GetPerson(string idOrName)
         {
             string cmdText = String.Format("SELECT * FROM hr_v_personInfo WHERE cPsn_Num={0} OR cPsn_Name={1}", SqlDb.QuotedStr(idOrName), SqlDb.QuotedStr(idOrName));

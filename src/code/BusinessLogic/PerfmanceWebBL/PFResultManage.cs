@@ -2,7 +2,6 @@ using System;
 using UFIDA.U8.HR.Framework;
 using UFIDA.U8.HR.Framework.DbAccess;
 using UFIDA.U8.HR.Framework.Biz;
-using UFIDA.U8.HR.Performance.BL;
 
 namespace SelsaRo.U8.HR.Performance.Web.BL
 {

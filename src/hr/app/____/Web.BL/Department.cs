@@ -30,6 +30,10 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			}
 			dr.Close();
 		}
+		public Department(string code, UFIDA.U8.HR.Framework.UserSession us) : this(code)
+		{
+		}
+
 		#region 属性访问器
 		public string Code
 		{

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using UFIDA.U8.HR.Framework.DbAccess;
 using UFIDA.U8.HR.Framework;
-using u8login;
 using UFIDA.U8.HR.Framework.Biz;
 using SelsaRo.U8.HR.Performance.BL;
 using System.EnterpriseServices;

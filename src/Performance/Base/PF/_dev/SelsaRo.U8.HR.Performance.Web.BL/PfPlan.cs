@@ -67,6 +67,10 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             dataReader.Close();
         }
 
+        public PfPlan(string id, UFIDA.U8.HR.Framework.UserSession us) : this(id)
+        {
+        }
+
         public static ArrayList GetPlanList(int flag)
         {
             ArrayList list = new ArrayList();

@@ -70,6 +70,18 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// 绩效考核量表保存方案
         /// </summary>
         private bool _blastflag;
+        /// <summary>
+        /// 绩效考核量表类型（rTableType）
+        /// </summary>
+        private string _TableType;
+        /// <summary>
+        /// 考评设置是否在网页上显示
+        /// </summary>
+        private bool _TableDetailWebShow;
+        /// <summary>
+        /// 登录会话
+        /// </summary>
+        private UFIDA.U8.HR.Framework.UserSession _UserSession;
 
         /// <summary>
         /// 初始化 PfTable 的新实例
@@ -93,8 +105,29 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 _vMeasureTableCode = Convert.ToString( reader["vMeasureTableCode"]);
                 _rCheckType = Convert.ToString( reader["rCheckType"]);
                 _fk_PK_hr_pf_Plan = Convert.ToString( reader["fk_PK_hr_pf_Plan"]);                
+                _TableType = Convert.ToString( reader["rTableType"]);
             }
             reader.Close();
+        }
+
+        /// <summary>
+        /// 初始化 PfTable 的新实例
+        /// </summary>
+        /// <param name="id">绩效考核量表编码</param>
+        /// <param name="us">登录会话</param>
+        public PfTable(string id, UFIDA.U8.HR.Framework.UserSession us) : this(id)
+        {
+            _UserSession = us;
+        }
+
+        /// <summary>
+        /// 读取量表的网页显示设置
+        /// </summary>
+        /// <param name="tableId">绩效考核量表Id</param>
+        public void GetWebShow(string tableId)
+        {
+            object show = SqlDb.GetScalar("SELECT bTableDetailWebShow FROM hr_pf_PfTableInfo WHERE fk_PK_hr_pf_PfTable=" + SqlDb.QuotedStr( tableId));
+            _TableDetailWebShow = SqlDb.IsBool( show) && Convert.ToBoolean( show);
         }
 
         /// <summary>
@@ -378,6 +411,43 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             set
             {
                 this._blastflag = value;
+            }
+        }
+
+        /// <summary>
+        /// 绩效考核量表类型（rTableType），类型：string
+        /// </summary>
+        public string TableType
+        {
+            get
+            {
+                return this._TableType;
+            }
+        }
+
+        /// <summary>
+        /// 考评设置是否在网页上显示（GetWebShow 读取），类型：bool
+        /// </summary>
+        public bool TableDetailWebShow
+        {
+            get
+            {
+                return this._TableDetailWebShow;
+            }
+        }
+
+        /// <summary>
+        /// 登录会话
+        /// </summary>
+        public UFIDA.U8.HR.Framework.UserSession UserSession
+        {
+            get
+            {
+                return this._UserSession;
+            }
+            set
+            {
+                this._UserSession = value;
             }
         }
 

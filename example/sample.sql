@@ -1,0 +1,23 @@
+-- 示例数据：计划(分配阶段)、员工考核表的两个指标、研发部三人；张三由王经理(直接上级)与李四(平级)考评
+insert into department (cDepCode, cDepName, cDepPerson, dDepBeginDate) values ('D1', '研发部', 'M01', '2020-03-04');
+insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, rCheckInFlag) values ('E01', '张三', 'D1', '1');
+insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, rCheckInFlag) values ('M01', '王经理', 'D1', '1');
+insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, rCheckInFlag) values ('E02', '李四', 'D1', '1');
+insert into hr_pf_GradeMode values ('44444444-0000-0000-0000-000000000001', 'L', '等级制', '', '2');
+insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('44444444-0000-0000-0000-000000000001', '1', '优秀', 100, 80, 90);
+insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('44444444-0000-0000-0000-000000000001', '2', '合格', 79.99, 60, 70);
+insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('44444444-0000-0000-0000-000000000001', '3', '待改进', 59.99, 0, 40);
+insert into hr_pf_Plan values ('11111111-0000-0000-0000-000000000001', 'P1', '2026年度考核', '2026-01-01', '2026-12-31', '2026-01-01', '2026-12-31', '44444444-0000-0000-0000-000000000001', '2', 0, 1, 1);
+insert into hr_pf_PfTable values ('22222222-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000001', 'T1', '员工考核表', '1', '1');
+insert into hr_pf_Indexes values ('33333333-0000-0000-0000-000000000000', '业绩', '', null, 1);
+insert into hr_pf_Indexes values ('33333333-0000-0000-0000-000000000001', '工作质量', '', '33333333-0000-0000-0000-000000000000', 2);
+insert into hr_pf_Indexes values ('33333333-0000-0000-0000-000000000002', '工作效率', '', '33333333-0000-0000-0000-000000000000', 2);
+insert into hr_pf_TableIndex (fk_PK_hr_pf_PfTable, rStandard, nStandardPower, nTopStardardPower, nSuperiorPower, nHomopolarityPower, rGradeMode, rIndexType) values ('22222222-0000-0000-0000-000000000001', '33333333-0000-0000-0000-000000000001', 0.6, 1, 0.6, 0.4, '44444444-0000-0000-0000-000000000001', '1');
+insert into hr_pf_TableIndex (fk_PK_hr_pf_PfTable, rStandard, nStandardPower, nTopStardardPower, nSuperiorPower, nHomopolarityPower, rGradeMode, rIndexType) values ('22222222-0000-0000-0000-000000000001', '33333333-0000-0000-0000-000000000002', 0.4, 1, 0.6, 0.4, '44444444-0000-0000-0000-000000000001', '1');
+insert into hr_pf_IndexSource values ('33333333-0000-0000-0000-000000000001', 'hr_pf_TotalResult0001', 'cItem01');
+insert into hr_pf_IndexSource values ('33333333-0000-0000-0000-000000000002', 'hr_pf_TotalResult0001', 'cItem02');
+insert into hr_pf_CheckObject (fk_PK_hr_pf_PfTable, rPerson, rPrincipal, bReleaseState, bAuditState) values ('22222222-0000-0000-0000-000000000001', 'E01', 'M01', 0, 0);
+insert into hr_pf_GradeResult (fk_PK_hr_pf_PfTable, fk_PK_hr_pf_Indexes, cPsn_Num) values ('22222222-0000-0000-0000-000000000001', '33333333-0000-0000-0000-000000000001', 'E01');
+insert into hr_pf_GradeResult (fk_PK_hr_pf_PfTable, fk_PK_hr_pf_Indexes, cPsn_Num) values ('22222222-0000-0000-0000-000000000001', '33333333-0000-0000-0000-000000000002', 'E01');
+insert into hr_pf_GatherGrade (fk_PK_hr_pf_PfTable, cPsn_Num, bAuditState) values ('22222222-0000-0000-0000-000000000001', 'E01', 0);
+insert into hr_pf_TotalResult0001 (fk_PK_hr_pf_PfTable, cPsn_Num) values ('22222222-0000-0000-0000-000000000001', 'E01');

@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.Data;
+using Xunit;
+
+namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
+{
+    public class AssignEvaluateResultTests
+    {
+        [Fact]
+        public void Job10_AssignEvaluators()
+        {
+            Sample.Seed();
+            PFTableDetail detail = Sample.Assign();
+            new TableDtlManager().Save(detail);
+
+            Assert.Equal(3, Db.Scalar("select count(*) from hr_pf_TableDetail where rPersonChecked='E01'"));
+            Assert.Equal(3, Db.Scalar("select count(*) from hr_pf_EVGrade where rPersonChecked='E01'"));
+            Assert.Equal(2, Db.Scalar("select count(*) from hr_pf_WordScore where cPsn_Num='E01'"));
+            Assert.Equal("2", new PfPlan(Sample.Plan).rPlanState);
+
+            new TableDtlManager().Submit(detail, new ArrayList(new string[] { "E01" }), "001", "2026");
+            Assert.True(new CheckObject(Sample.Table, "1", "E01").bReleaseState);
+            Assert.Equal("3", new PfPlan(Sample.Plan).rPlanState);
+            Assert.Equal(2, Db.Scalar("select count(*) from hr_pf_EvaluatorAuth where cAcc_Id='001' and iYear='2026'"));
+        }
+
+        [Fact]
+        public void Job11_Evaluate()
+        {
+            Sample.Seed();
+            Sample.AssignAndRelease();
+            Sample.Evaluate("M01", 80);
+
+            Assert.Equal(2, Db.Scalar("select count(*) from hr_pf_EVGrade where rCheckPerson='M01' and nStandardValue=80 and bSubmitState=1"));
+            Assert.Equal(80.0, Db.Scalar("select nCalScore from hr_pf_WordScore where rCheckPerson='M01'"));
+            Assert.Equal("3", new PfPlan(Sample.Plan).rPlanState);
+
+            PFEvaluate self = EntityBuilder.GetPFEvaluate(Sample.Table, "1", "E01", "E01", "E01", 0);
+            Assert.True(self.IsSelfEva);
+            Sample.Evaluate("E01", 90);
+            Assert.Equal("4", new PfPlan(Sample.Plan).rPlanState);
+        }
+
+        [Fact]
+        public void Job12_Results()
+        {
+            Sample.Seed();
+            Sample.AssignAndRelease();
+            Sample.Evaluate("M01", 80);
+            Sample.Evaluate("E01", 90);
+
+            PFResult result = EntityBuilder.GetPFResult(Sample.Table, "1", "M01");
+            new ResultManager().Sum(result, "E01");
+
+            // 工作质量 0.7*80+0.3*90=83，工作目标 80；总分 0.6*83+0.4*80=81.8
+            Assert.Equal("83.00", Db.Scalar("select vGradeResult from hr_pf_GradeResult where fk_PK_hr_pf_Indexes='" + Sample.I1 + "'"));
+            Assert.Equal("83.00", Db.Scalar("select cItem01 from hr_pf_TotalResult0001"));
+            Assert.Equal("81.80", PFResultSum.GetSore(Sample.Table, "1", "E01"));
+            Assert.Equal("81.80", Db.Scalar("select vGatherGrade from hr_pf_TotalResult0001"));
+        }
+    }
+}
