@@ -13,10 +13,11 @@ namespace UFMail8Config.Net
 
         public void ReadConfig()
         {
-            sSmtp = Environment.GetEnvironmentVariable("U8MAIL_SMTP");
-            sMailUser = Environment.GetEnvironmentVariable("U8MAIL_USER");
-            sMailPassword = Environment.GetEnvironmentVariable("U8MAIL_PASSWORD");
-            bSetup = !string.IsNullOrEmpty(sSmtp);
+            // 与 U8 的设置一样，未填的项是空串
+            sSmtp = Environment.GetEnvironmentVariable("U8MAIL_SMTP") ?? "";
+            sMailUser = Environment.GetEnvironmentVariable("U8MAIL_USER") ?? "";
+            sMailPassword = Environment.GetEnvironmentVariable("U8MAIL_PASSWORD") ?? "";
+            bSetup = sSmtp != "";
         }
     }
 }

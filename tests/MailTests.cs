@@ -1,0 +1,91 @@
+using System;
+using System.Collections;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
+{
+    public class MailTests
+    {
+        private static DataList List(params string[] items)
+        {
+            DataList list = new DataList();
+            list.AddRange(items);
+            return list;
+        }
+
+        private static string Names(ArrayList persons)
+        {
+            string names = "";
+            foreach (Person person in persons) names += person.Name + ";";
+            return names;
+        }
+
+        [Fact]
+        public void Job23_MailTextsAndRecipients()
+        {
+            Sample.Seed();
+            Sample.AssignAndRelease();
+            PFBizMail evaluate = PFMailManager.GetBizMail("EvaluateNotice");
+            Assert.Equal("绩效考评通知－－2026年度考核/员工考核表", evaluate.GetMailTitle(Sample.Table, "1", ""));
+            Assert.StartsWith("你好！", evaluate.GetMailContent(Sample.Table, "1", "", ""));
+            string wordScore = Db.Scalar("select PK_hr_pf_WordScore from hr_pf_WordScore where rCheckPerson='M01'").ToString();
+            Assert.Equal("王经理;", Names(evaluate.GetPersons(Sample.Table, "1", List(wordScore), "", "")));
+
+            PFBizMail proc = PFMailManager.GetBizMail("PFProNotice");
+            Assert.Null(PFMailManager.GetBizMail("其他"));
+            Assert.Equal("绩效管理系统通知", proc.GetMailTitle(Sample.Table, "1", ""));
+            Assert.StartsWith("计划名称：2026年度考核\n量表名称：员工考核表", proc.GetMailContent(Sample.Table, "1", "", ""));
+            Db.Exec("insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'M01', 1, 0, 1, 1)",
+                "insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'E02', 2, 1, 0, 1)",
+                "insert into hr_pf_Principal values ('" + Sample.DeptCheckObject + "', '" + Sample.DeptTable + "', 'M01', 1, 1, 1, 1)");
+            DataList checkees = List(Sample.CheckObject);
+            Assert.Equal("张三;", Names(proc.GetPersons(Sample.Table, "1", checkees, "CheckObject", "result")));
+            Assert.Equal("王经理;", Names(proc.GetPersons(Sample.DeptTable, "2", List(Sample.DeptCheckObject), "CheckObject", "result")));
+            Assert.Empty(proc.GetPersons(Sample.Table, "1", checkees, "CheckObject", "tabledetail"));
+            Db.Exec("insert into hr_pf_PfTableInfo (fk_PK_hr_pf_PfTable, bTableDetailWebShow) values ('" + Sample.Table + "', 1)");
+            Assert.Equal("张三;", Names(proc.GetPersons(Sample.Table, "1", checkees, "CheckObject", "tabledetail")));
+            Assert.Equal("王经理;", Names(proc.GetPersons(Sample.Table, "1", checkees, "IndirectPrincipal", "result")));
+            Assert.Equal("李四;", Names(proc.GetPersons(Sample.Table, "1", checkees, "IndirectPrincipal", "interview")));
+            Assert.Equal("李四;", Names(proc.GetPersons(Sample.Table, "1", checkees, "IndirectPrincipal", "tabledetail")));
+            Assert.Equal("李四;王经理;", Names(proc.GetPersons(Sample.Table, "1", checkees, "AllPrincipal", "result")));
+        }
+
+        [Fact]
+        public void Job24_SendingNotices()
+        {
+            Sample.Seed();
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("U8_NATIVE_LOG", log);
+            Environment.SetEnvironmentVariable("U8MAIL_SMTP", null);
+            Assert.Equal("请设置邮件服务器!", Assert.Throws<Exception>(() => Mail.SendEmail("e01@example.com", "t", "b")).Message);
+
+            Environment.SetEnvironmentVariable("U8MAIL_SMTP", "127.0.0.1");
+            Environment.SetEnvironmentVariable("U8MAIL_USER", "hr@example.com");
+            SmtpSink sink = new SmtpSink(2);
+            ArrayList psns = new ArrayList(new string[] { "E01", "M01" });
+            new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", psns, "2");
+            new SendMailManager().SendEvaluateNotifyOnebyOne(Sample.Table, "1", "E01", psns, "0");
+            sink.Stop();
+            Assert.Equal(new object[] { "e01@example.com", "e01@example.com" }, sink.Recipients.ToArray());
+            Assert.Contains("Subject:", (string)sink.Bodies[0]);
+
+            Assert.EndsWith("考评人的电话号码都为空，发送短信不成功！",
+                Assert.Throws<Exception>(() => new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", new ArrayList(new string[] { "M01" }), "1")).Message);
+
+            string err;
+            Mail.Send("e01@example.com", "通知", "请评价", out err);
+            Assert.Equal("短信发送成功!", U8MSMClientAdapter.SendMessage("srv", "13900000000,hello"));
+            Assert.Equal("请正确配置短信服务器！", U8MSMClientAdapter.SendMessage("", "13900000000,hello"));
+            Assert.Equal(new string[] { "mail|e01@example.com|通知|请评价", "sms|srv|13900000000,hello" }, File.ReadAllLines(log));
+
+            RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SelsaRoTest\SMS");
+            key.SetValue("Server", "sms-host");
+            key.Close();
+            Assert.Equal("sms-host", U8MSMClientAdapter.GetServer(@"SOFTWARE\SelsaRoTest\SMS", "Server"));
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\SelsaRoTest");
+            Assert.Equal("", U8MSMClientAdapter.GetServer(@"SOFTWARE\SelsaRoTest\SMS", "Server"));
+        }
+    }
+}
