@@ -1,5 +1,6 @@
 -- 绩效考核 Web 业务层用到的表与视图（U8 账套库中的同名对象），在 SqlClient 替身所用的 SQLite 上运行。
--- uniqueidentifier 按文本存放并且不区分大小写比较，与 SQL Server 相同。
+-- uniqueidentifier 按文本存放并且不区分大小写比较，与 SQL Server 相同；datetime 值写作 'yyyy-MM-dd HH:mm:ss'，
+-- 与 SqlClient 替身写入的格式相同，批量更新按原值比较时才对得上。
 
 -- 人员、部门、岗位
 create table hr_hi_person (cPsn_Num nvarchar(20) primary key, cPsn_Name nvarchar(40), cDept_num nvarchar(20), cJobCode nvarchar(20), rCheckInFlag nvarchar(2), rSex nvarchar(2), rPersonType nvarchar(10), dJoinworkDate datetime, dEnterDate datetime, bProbation bit, dRegularDate datetime, cPsnOPhone nvarchar(40), cPsnInPhone nvarchar(40), cPsnOSeat nvarchar(40), cPsnEmail nvarchar(100), cPsnMobilePhone nvarchar(40));

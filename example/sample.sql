@@ -1,5 +1,5 @@
 -- 示例数据：计划(分配阶段)、员工考核表的两个指标、研发部三人；张三由王经理(直接上级)与李四(平级)考评
-insert into department (cDepCode, cDepName, cDepPerson, dDepBeginDate) values ('D1', '研发部', 'M01', '2020-03-04');
+insert into department (cDepCode, cDepName, cDepPerson, dDepBeginDate) values ('D1', '研发部', 'M01', '2020-03-04 00:00:00');
 insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, rCheckInFlag) values ('E01', '张三', 'D1', '1');
 insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, rCheckInFlag) values ('M01', '王经理', 'D1', '1');
 insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, rCheckInFlag) values ('E02', '李四', 'D1', '1');
@@ -7,7 +7,7 @@ insert into hr_pf_GradeMode values ('44444444-0000-0000-0000-000000000001', 'L',
 insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('44444444-0000-0000-0000-000000000001', '1', '优秀', 100, 80, 90);
 insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('44444444-0000-0000-0000-000000000001', '2', '合格', 79.99, 60, 70);
 insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('44444444-0000-0000-0000-000000000001', '3', '待改进', 59.99, 0, 40);
-insert into hr_pf_Plan values ('11111111-0000-0000-0000-000000000001', 'P1', '2026年度考核', '2026-01-01', '2026-12-31', '2026-01-01', '2026-12-31', '44444444-0000-0000-0000-000000000001', '2', 0, 1, 1);
+insert into hr_pf_Plan values ('11111111-0000-0000-0000-000000000001', 'P1', '2026年度考核', '2026-01-01 00:00:00', '2026-12-31 00:00:00', '2026-01-01 00:00:00', '2026-12-31 00:00:00', '44444444-0000-0000-0000-000000000001', '2', 0, 1, 1);
 insert into hr_pf_PfTable values ('22222222-0000-0000-0000-000000000001', '11111111-0000-0000-0000-000000000001', 'T1', '员工考核表', '1', '1');
 insert into hr_pf_Indexes values ('33333333-0000-0000-0000-000000000000', '业绩', '', null, 1);
 insert into hr_pf_Indexes values ('33333333-0000-0000-0000-000000000001', '工作质量', '', '33333333-0000-0000-0000-000000000000', 2);

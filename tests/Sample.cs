@@ -23,7 +23,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         {
             UserSession us = Db.Fresh();
             Db.Exec(
-                "insert into department (cDepCode, cDepName, cDepPerson, iDepGrade, dDepBeginDate) values ('D1', '研发部', 'M01', 1, '2020-03-04')",
+                "insert into department (cDepCode, cDepName, cDepPerson, iDepGrade, dDepBeginDate) values ('D1', '研发部', 'M01', 1, '2020-03-04 00:00:00')",
                 "insert into hr_om_job (cJobCode, vJobName, cDepCode) values ('J1', '工程师', 'D1')",
                 "insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, cJobCode, rCheckInFlag, cPsnEmail, cPsnMobilePhone) values ('E01', '张三', 'D1', 'J1', '1', 'e01@example.com', '13900000001')",
                 "insert into hr_hi_person (cPsn_Num, cPsn_Name, cDept_num, cJobCode, rCheckInFlag) values ('M01', '王经理', 'D1', 'J1', '1')",
@@ -34,7 +34,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
                 "insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('" + LevelMode + "', '1', '优', 100, 80, 90)",
                 "insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('" + LevelMode + "', '2', '良', 79.99, 60, 70)",
                 "insert into hr_pf_CharMode (fk_PK_hr_pf_grademode, vRankCode, vRankName, nUpperGrade, nLowerGrade, nStandardGrade) values ('" + LevelMode + "', '3', '差', 59.99, 0, 40)",
-                "insert into hr_pf_Plan values ('" + Plan + "', 'P1', '2026年度考核', '2026-01-01', '2026-12-31', '2026-01-01', '2026-06-30', '" + NumMode + "', '2', 0, 1, 1)",
+                "insert into hr_pf_Plan values ('" + Plan + "', 'P1', '2026年度考核', '2026-01-01 00:00:00', '2026-12-31 00:00:00', '2026-01-01 00:00:00', '2026-06-30 00:00:00', '" + NumMode + "', '2', 0, 1, 1)",
                 "insert into hr_pf_PfTable values ('" + Table + "', '" + Plan + "', 'T1', '员工考核表', '1', '1')",
                 "insert into hr_pf_PfTable values ('" + DeptTable + "', '" + Plan + "', 'T2', '部门考核表', '2', '2')",
                 "insert into hr_pf_Indexes values ('" + Top + "', '业绩', '业绩类', null, 1)",
