@@ -38,6 +38,12 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
 
             PFEvaluate self = EntityBuilder.GetPFEvaluate(Sample.Table, "1", "E01", "E01", "E01", 0);
             Assert.True(self.IsSelfEva);
+            Assert.False(EntityBuilder.GetPFEvaluate(Sample.Table, "1", "E01", "M01", "M01", 0).IsSelfEva);
+            // 直接上级的阅读权限不含本人关系，看不到张三的自评
+            Assert.True(EntityBuilder.GetPFEvaluate(Sample.Table, "1", "E01", "E01", "M01", 0).IsEmpty);
+            self.Clear();
+            Assert.Empty(self.IndexSet.Rows);
+            Assert.Equal("", self.Text);
             Sample.Evaluate("E01", 90);
             Assert.Equal("4", new PfPlan(Sample.Plan).rPlanState);
         }

@@ -15,7 +15,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job12_SaveAndCheckResults()
+        public void SavedResultsAndAudit()
         {
             Evaluated();
             PFResult result = EntityBuilder.GetPFResult(Sample.Table, "1", "M01");
