@@ -28,6 +28,13 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             }
         }
 
+        public static DataList List(params string[] items)
+        {
+            DataList list = new DataList();
+            list.AddRange(items);
+            return list;
+        }
+
         public static object Scalar(string sql)
         {
             return SqlDb.GetScalar(sql);

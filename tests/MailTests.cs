@@ -8,13 +8,6 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
 {
     public class MailTests
     {
-        private static DataList List(params string[] items)
-        {
-            DataList list = new DataList();
-            list.AddRange(items);
-            return list;
-        }
-
         private static string Names(ArrayList persons)
         {
             string names = "";
@@ -31,7 +24,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Assert.Equal("绩效考评通知－－2026年度考核/员工考核表", evaluate.GetMailTitle(Sample.Table, "1", ""));
             Assert.StartsWith("你好！", evaluate.GetMailContent(Sample.Table, "1", "", ""));
             string wordScore = Db.Scalar("select PK_hr_pf_WordScore from hr_pf_WordScore where rCheckPerson='M01'").ToString();
-            Assert.Equal("王经理;", Names(evaluate.GetPersons(Sample.Table, "1", List(wordScore), "", "")));
+            Assert.Equal("王经理;", Names(evaluate.GetPersons(Sample.Table, "1", Db.List(wordScore), "", "")));
 
             PFBizMail proc = PFMailManager.GetBizMail("PFProNotice");
             Assert.Null(PFMailManager.GetBizMail("其他"));
@@ -40,9 +33,9 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Db.Exec("insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'M01', 1, 0, 1, 1)",
                 "insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'E02', 2, 1, 0, 1)",
                 "insert into hr_pf_Principal values ('" + Sample.DeptCheckObject + "', '" + Sample.DeptTable + "', 'M01', 1, 1, 1, 1)");
-            DataList checkees = List(Sample.CheckObject);
+            DataList checkees = Db.List(Sample.CheckObject);
             Assert.Equal("张三;", Names(proc.GetPersons(Sample.Table, "1", checkees, "CheckObject", "result")));
-            Assert.Equal("王经理;", Names(proc.GetPersons(Sample.DeptTable, "2", List(Sample.DeptCheckObject), "CheckObject", "result")));
+            Assert.Equal("王经理;", Names(proc.GetPersons(Sample.DeptTable, "2", Db.List(Sample.DeptCheckObject), "CheckObject", "result")));
             Assert.Empty(proc.GetPersons(Sample.Table, "1", checkees, "CheckObject", "tabledetail"));
             Db.Exec("insert into hr_pf_PfTableInfo (fk_PK_hr_pf_PfTable, bTableDetailWebShow) values ('" + Sample.Table + "', 1)");
             Assert.Equal("张三;", Names(proc.GetPersons(Sample.Table, "1", checkees, "CheckObject", "tabledetail")));

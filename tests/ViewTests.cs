@@ -6,13 +6,6 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
 {
     public class ViewTests
     {
-        private static DataList List(params string[] items)
-        {
-            DataList list = new DataList();
-            list.AddRange(items);
-            return list;
-        }
-
         [Fact]
         public void Job25_ProcessView()
         {
@@ -65,20 +58,20 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             EvaluateViewManager manager = new EvaluateViewManager();
             Assert.Equal("E01", manager.GetCheckObjects("1", Sample.CheckObject).Rows[0]["rPerson"]);
             Assert.Empty(manager.GetCheckObjects("1", "").Rows);
-            Assert.Equal("研发部", manager.GetCheckObjects("2", List(Sample.DeptCheckObject)).Rows[0]["cDepName"]);
+            Assert.Equal("研发部", manager.GetCheckObjects("2", Db.List(Sample.DeptCheckObject)).Rows[0]["cDepName"]);
 
             string msg = "";
-            Assert.Empty(manager.CheckReleaseCheckee(Sample.Table, "1", List(Sample.CheckObject), ref msg));
+            Assert.Empty(manager.CheckReleaseCheckee(Sample.Table, "1", Db.List(Sample.CheckObject), ref msg));
             Assert.Equal("张三(E01)", msg);
             Sample.AssignAndRelease();
             msg = "";
-            Assert.Single(manager.CheckReleaseCheckee(Sample.Table, "1", List(Sample.CheckObject), ref msg));
+            Assert.Single(manager.CheckReleaseCheckee(Sample.Table, "1", Db.List(Sample.CheckObject), ref msg));
             Assert.Equal("", msg);
 
             DataTable view = manager.GetEvaluateView(Sample.Table, "1", "E01");
             Assert.Equal(2, view.Rows.Count);
             Assert.Equal("否", view.Rows[0]["bSubmitStateDesc"]);
-            Assert.Equal(2, manager.GetEvaluateView(Sample.Table, "1", List(Sample.CheckObject)).Rows.Count);
+            Assert.Equal(2, manager.GetEvaluateView(Sample.Table, "1", Db.List(Sample.CheckObject)).Rows.Count);
             Assert.Empty(manager.GetEvaluateView(Sample.Table, "1", new DataList()).Rows);
         }
 
@@ -103,7 +96,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             string drive = cards.GetDriveTableByCardCode("1");
             string key = cards.GetDriveTableKeyByCardCode("1");
             Assert.Equal("优", cards.GetResultCardData(drive, key, Sample.Table, "1", "E01").Rows[0]["vGatherGrade"]);
-            Assert.Equal("张三", cards.GetResultCardDataByCheckeeInfo(drive, key, Sample.Table, "1", List("E01")).Rows[0]["cPsn_name"]);
+            Assert.Equal("张三", cards.GetResultCardDataByCheckeeInfo(drive, key, Sample.Table, "1", Db.List("E01")).Rows[0]["cPsn_name"]);
             Assert.Equal("良", cards.GetResultCardDataByCheckeeInfo("hr_pf_GatherGrade", key, Sample.DeptTable, "2", "'D1'").Rows[0]["vGatherGrade"]);
             Assert.Equal("研发部", cards.GetResultCardData("hr_pf_GatherGrade", key, Sample.DeptTable, "2", "M01").Rows[0]["cDepName"]);
         }
