@@ -5,7 +5,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.SqlClient
 {
-    public sealed class SqlConnection : IDisposable
+    public sealed class SqlConnection
     {
         private readonly SqliteConnection _Inner;
         private readonly ArrayList _Readers = new ArrayList();
@@ -40,11 +40,6 @@ namespace System.Data.SqlClient
                 reader.Close();
             }
             _Inner.Close();
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
 
         internal void Attach(SqlDataReader reader)

@@ -11,7 +11,6 @@ namespace UFIDA.U8.HR.Framework.DbAccess
         void Exec(string sql);
         SqlDataReader GetDataReader(string sql);
         DataTable GetDataTable(string sql);
-        object GetScalar(string sql);
         void BatchUpdate(DataTable dt, string tableName);
     }
 
@@ -54,11 +53,6 @@ namespace UFIDA.U8.HR.Framework.DbAccess
             DataSet ds = new DataSet();
             new SqlDataAdapter(sql, _Connection).Fill(ds, "t");
             return ds.Tables[0];
-        }
-
-        public object GetScalar(string sql)
-        {
-            return new SqlCommand(sql, _Connection).ExecuteScalar();
         }
 
         // 与 SqlDb.BatchUpdate 相同：只提交有变化的行，成功后接受更改
