@@ -113,10 +113,12 @@ namespace System.Data.SqlClient
                     values.Add(reader.GetValue(0));
                 }
             }
+            string checkText = "SELECT EXISTS(" + TSql.Adapt(batch.Check) + ")";
+            string insertText = TSql.Adapt(batch.Insert);
             int count = 0;
             foreach (object value in values)
             {
-                using (SqliteCommand check = Build("SELECT EXISTS(" + TSql.Adapt(batch.Check) + ")"))
+                using (SqliteCommand check = Build(checkText))
                 {
                     check.Parameters.Add(new SqliteParameter(batch.Variable, value));
                     if (Convert.ToInt64(check.ExecuteScalar()) != 0)
@@ -124,7 +126,7 @@ namespace System.Data.SqlClient
                         continue;
                     }
                 }
-                using (SqliteCommand insert = Build(TSql.Adapt(batch.Insert)))
+                using (SqliteCommand insert = Build(insertText))
                 {
                     insert.Parameters.Add(new SqliteParameter(batch.Variable, value));
                     count += insert.ExecuteNonQuery();
