@@ -98,6 +98,13 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             new SelsaRo.U8.HR.Performance.BL.PerformancePlanManager().AllocateAuth("001", "2026", null, "M01,X9", false, ref message);
             Assert.Equal("考评人【X9】不在人员档案中，不能分配权限!", message);
             Assert.Equal("M01", Db.Scalar("select cPsn_Num from hr_pf_EvaluatorAuth"));
+
+            // 已保存的考评设置中有不在人员档案中的考评人时，批量发布拒绝并指出该考评人
+            Sample.AssignAndRelease();
+            Db.Exec("update hr_pf_TableDetail set rCheckPerson='X9' where rCheckRelation='2' and fk_PK_hr_pf_Indexes='" + Sample.I2 + "'");
+            PFTableDetail detail = EntityBuilder.GetPFTableDetail(Sample.Table, "1", "E01");
+            Exception error = Assert.Throws<Exception>(() => new TableDtlManager().Submit(detail, new System.Collections.ArrayList(new string[] { "E01" }), "001", "2026"));
+            Assert.Equal("指定的考评人【X9】不存在!", error.Message);
         }
     }
 }

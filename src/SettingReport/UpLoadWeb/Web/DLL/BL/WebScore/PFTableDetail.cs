@@ -347,7 +347,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     Person pInfo = Person.GetPerson( cPsn_Name);
                     if (pInfo == null)
                     {
-                        string msg = string.Format("指定的考评人【{0}】不存在!", cPsn_Name);
+                        string msg = string.Format("指定的考评人【{0}】不存在!", cPsn_Name != "" ? cPsn_Name : dr["rCheckPerson"]);
                         throw new Exception(msg);
                     }
                     if (dr.RowState == DataRowState.Modified)
