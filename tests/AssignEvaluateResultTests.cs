@@ -11,6 +11,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         public void Job10_AssignEvaluators()
         {
             Sample.Seed();
+            Db.Exec("insert into hr_pf_CheckObject (PK_hr_pf_CheckObject, fk_PK_hr_pf_PfTable, rPerson, bReleaseState, bAuditState, nObjectState) values ('55555555-0000-0000-0000-000000000003', '" + Sample.Table + "', 'E02', 0, 0, 1)");
             PFTableDetail detail = Sample.Assign();
             new TableDtlManager().Save(detail);
 
@@ -21,6 +22,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
 
             new TableDtlManager().Submit(detail, new ArrayList(new string[] { "E01" }), "001", "2026");
             Assert.True(new CheckObject(Sample.Table, "1", "E01").bReleaseState);
+            Assert.Equal("2", new PfPlan(Sample.Plan).rPlanState);
+            EntityBuilder.GetPFTableDetail(Sample.Table, "1", "E02").Submit();
             Assert.Equal("3", new PfPlan(Sample.Plan).rPlanState);
             Assert.Equal(2, Db.Scalar("select count(*) from hr_pf_EvaluatorAuth where cAcc_Id='001' and iYear='2026'"));
         }

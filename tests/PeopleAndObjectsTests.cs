@@ -137,10 +137,14 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             UFIDA.U8.HR.Framework.UserSession us = Sample.Seed();
             PfPlan plan = new PfPlan(Sample.Plan, us);
             Assert.Equal("分配", plan.Phase);
+            Assert.True(plan.bStartup);
             Assert.Single(PfPlan.GetPlanList(0));
             Assert.Empty(PfPlan.GetPlanList(1));
 
-            Db.Exec("update hr_pf_CheckObject set bReleaseState=1");
+            Db.Exec("update hr_pf_CheckObject set bReleaseState=1", "update hr_pf_Plan set rPlanState='1'");
+            plan.ToNextState(PlanStatus.Diversification);
+            Assert.Equal("1", new PfPlan(Sample.Plan).rPlanState);
+            Db.Exec("update hr_pf_Plan set rPlanState='2'");
             plan.ToNextState(PlanStatus.Diversification);
             Assert.Equal("评价", new PfPlan(Sample.Plan).Phase);
 

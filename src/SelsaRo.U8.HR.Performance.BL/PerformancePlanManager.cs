@@ -35,6 +35,9 @@ namespace SelsaRo.U8.HR.Performance.BL
 		public void AutoUpdatePlanStatus(string planId, PlanStatus currentPhase)
 		{
 			string strSql;
+			// 只推进处于所给阶段的计划：分配阶段为"2"或"3"，评价阶段为"3"
+			string state = Convert.ToString(SqlDb.GetScalar("SELECT rPlanState FROM hr_pf_Plan WHERE PK_hr_pf_Plan=" + SqlDb.QuotedStr(planId)));
+			if (state != "3" && (currentPhase != PlanStatus.Diversification || state != "2")) return;
 			if (currentPhase == PlanStatus.Diversification)
 			{
 				strSql = string.Format("SELECT COUNT(*) FROM hr_pf_CheckObject A INNER JOIN hr_pf_PfTable B ON A.fk_PK_hr_pf_PfTable=B.PK_hr_pf_PfTable WHERE B.fk_PK_hr_pf_Plan={0} AND isnull(A.bReleaseState,0)=0", SqlDb.QuotedStr(planId));

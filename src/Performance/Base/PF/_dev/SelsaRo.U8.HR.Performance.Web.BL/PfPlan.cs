@@ -53,6 +53,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 {
                     this._bSeal = false;
                 }
+                this._bStartup = SqlDb.IsBool(dataReader["bStartup"]) && Convert.ToBoolean(dataReader["bStartup"]);
                 this._rGradeMode = Convert.ToString(dataReader["rGradeMode"]);
                 this._rPlanState = Convert.ToString(dataReader["rPlanState"]);
                 if (SqlDb.IsBool(dataReader["bGoFlow"]))

@@ -432,11 +432,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             if (this.CanDo())
             {
-                //确认评价指标启动评价
-                this.Plan.ToNextState( PlanStatus.Diversification);
                 //设置该员工考评任务为发布
                 CheckObject.SetReleaseState(this.CheckeeInfo.PK_hr_pf_CheckObject, 1);
                 this.CheckeeInfo.bReleaseState = true;
+                //确认评价指标启动评价
+                this.Plan.ToNextState( PlanStatus.Diversification);
                 //设置考评任务状态
                 CheckObject.SetState( _TableId, this._TableType, this._CheckeeInfo.ObjectCode, 3);
             }
