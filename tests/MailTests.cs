@@ -49,6 +49,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         public void Job24_SendingNotices()
         {
             Sample.Seed();
+            Db.Exec("update hr_hi_person set cPsnEmail='m01@example.com' where cPsn_Num='M01'", "update hr_hi_person set cPsnMobilePhone='13900000002' where cPsn_Num='E02'");
             string log = Path.GetTempFileName();
             Environment.SetEnvironmentVariable("U8_NATIVE_LOG", log);
             Environment.SetEnvironmentVariable("U8MAIL_SMTP", null);
@@ -56,29 +57,38 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
 
             Environment.SetEnvironmentVariable("U8MAIL_SMTP", "127.0.0.1");
             Environment.SetEnvironmentVariable("U8MAIL_USER", "hr@example.com");
+            RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SelsaRo\U8HRPerformance");
+            key.SetValue("SMSServer", "sms-host");
+            key.Close();
             SmtpSink sink = new SmtpSink(2);
-            ArrayList psns = new ArrayList(new string[] { "E01", "M01" });
-            new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", psns, "2");
-            new SendMailManager().SendEvaluateNotifyOnebyOne(Sample.Table, "1", "E01", psns, "0");
+            ArrayList psns = new ArrayList(new string[] { "E01", "E02" });
+            new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", new ArrayList(new string[] { "M01" }), "0");
+            new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", psns, "1");
+            new SendMailManager().SendEvaluateNotifyOnebyOne(Sample.Table, "1", "E01", psns, "2");
             sink.Stop();
-            Assert.Equal(new object[] { "e01@example.com", "e01@example.com" }, sink.Recipients.ToArray());
+            Assert.Equal(new object[] { "m01@example.com", "e01@example.com" }, sink.Recipients.ToArray());
             Assert.Contains("Subject:", (string)sink.Bodies[0]);
-
-            Assert.EndsWith("考评人的电话号码都为空，发送短信不成功！",
-                Assert.Throws<Exception>(() => new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", new ArrayList(new string[] { "M01" }), "1")).Message);
 
             string err;
             Mail.Send("e01@example.com", "通知", "请评价", out err);
-            Assert.Equal("短信发送成功!", U8MSMClientAdapter.SendMessage("srv", "13900000000,hello"));
             Assert.Equal("请正确配置短信服务器！", U8MSMClientAdapter.SendMessage("", "13900000000,hello"));
-            Assert.Equal(new string[] { "mail|e01@example.com|通知|请评价", "sms|srv|13900000000,hello" }, File.ReadAllLines(log));
+            string notice = "【2026年度考核——员工考核表】评价 \n 请登录绩效评价系统对【张三】进行绩效评价。\n";
+            Assert.Equal("sms|sms-host|13900000001;13900000002;," + notice + "sms|sms-host|13900000001," + notice + "sms|sms-host|13900000002," + notice
+                + "mail|e01@example.com|通知|请评价\n", File.ReadAllText(log));
 
-            RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SelsaRoTest\SMS");
-            key.SetValue("Server", "sms-host");
-            key.Close();
-            Assert.Equal("sms-host", U8MSMClientAdapter.GetServer(@"SOFTWARE\SelsaRoTest\SMS", "Server"));
-            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\SelsaRoTest");
-            Assert.Equal("", U8MSMClientAdapter.GetServer(@"SOFTWARE\SelsaRoTest\SMS", "Server"));
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\SelsaRo\U8HRPerformance");
+            Assert.Equal("", U8MSMClientAdapter.GetServer(@"SOFTWARE\SelsaRo\U8HRPerformance", "SMSServer"));
+        }
+
+        [Fact]
+        public void NoticeRules()
+        {
+            Sample.Seed();
+            ArrayList manager = new ArrayList(new string[] { "M01" });
+            Assert.Equal("考评人的电话号码都为空，发送短信不成功！",
+                Assert.Throws<Exception>(() => new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", manager, "1")).Message);
+            Assert.Equal("考评人的Email地址都为空，发送Email不成功！",
+                Assert.Throws<Exception>(() => new SendMailManager().SendEvaluateNotify(Sample.Table, "1", "E01", manager, "0")).Message);
         }
     }
 }

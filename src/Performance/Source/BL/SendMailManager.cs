@@ -12,6 +12,12 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
     public class SendMailManager : BizBase
     {
         /// <summary>
+        /// 短信服务器在注册表 HKEY_LOCAL_MACHINE 中的键与项
+        /// </summary>
+        private const string SMSServerKey = @"SOFTWARE\SelsaRo\U8HRPerformance";
+        private const string SMSServerItem = "SMSServer";
+
+        /// <summary>
         /// Default Constructor
         /// </summary>
         public SendMailManager()
@@ -104,7 +110,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                         strErrInfo = ex.Message + "，发送Email不成功！";
                     }
                 }
-                else
+                else if (mode != "1")
                 {
                     strErrInfo = "考评人的Email地址都为空，发送Email不成功！";
                 }
@@ -114,14 +120,14 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 {
                     try
                     {
-                        U8MSMClientAdapter.SendMessage("", strMobiles + "," + strMsg);
+                        U8MSMClientAdapter.SendMessage(U8MSMClientAdapter.GetServer(SMSServerKey, SMSServerItem), strMobiles + "," + strMsg);
                     }
                     catch (Exception ex)
                     {
                         strErrInfo = ex.Message + "，发送短信不成功！";
                     }
                 }
-                else
+                else if (mode != "0")
                 {
                     strErrInfo += "考评人的电话号码都为空，发送短信不成功！";
                 }
@@ -209,7 +215,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     {
                         try
                         {
-                            U8MSMClientAdapter.SendMessage("", strMobile + "," + strMsg);
+                            U8MSMClientAdapter.SendMessage(U8MSMClientAdapter.GetServer(SMSServerKey, SMSServerItem), strMobile + "," + strMsg);
                         }
                         catch (Exception)
                         {
