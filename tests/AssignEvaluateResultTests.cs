@@ -67,6 +67,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Assert.Equal("83.00", Db.Scalar("select cItem01 from hr_pf_TotalResult0001"));
             Assert.Equal("81.80", PFResultSum.GetSore(Sample.Table, "1", "E01"));
             Assert.Equal("81.80", Db.Scalar("select vGatherGrade from hr_pf_TotalResult0001"));
+
+            PFResultSum sum = new PFResultSum(Sample.Table, "1");
+            sum.ScoreSet.Rows[0]["vGatherGrade"] = "良";
+            sum.Save();
+            Assert.Equal("良", PFResultSum.GetSore(Sample.Table, "1", "E01"));
         }
     }
 }

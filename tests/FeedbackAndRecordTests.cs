@@ -98,17 +98,43 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         public void Job20_Interviews()
         {
             Sample.Seed();
-            string pk = Guid.NewGuid().ToString();
-            Db.Exec("insert into hr_pf_Interview (PK_hr_pf_Interview, fk_PK_hr_pf_PfTable, rTableType, cPsn_Num, rVisitor, dDate, vAddress, bSubmitState) values ('" + pk + "', '" + Sample.Table + "', '1', 'E01', 'M01', '2026-07-01', '会议室', 1)");
-            PFInterview interview = new PFInterview(new GuidEX(pk));
-            Assert.Equal("王经理", interview.VisiterPerson.Name);
-            Assert.Equal("张三", interview.VisitedPerson.Name);
-            Assert.Equal("会议室", interview.Address.ToString());
-            Assert.Equal("True", interview.SubmitState.Value);
-            Assert.Equal("True", interview.Vilidate().Value);
-            DataTable list = PFInterviewManger.GetMyPFInterviewList(Sample.Table, "1", "M01");
-            Assert.Equal("王经理", list.Rows[0]["cPsn_Name"]);
+            PFInterview interview = new PFInterview();
+            interview.fk_PK_hr_pf_PfTable = new GuidEX(Sample.Table);
+            interview.TableTypeCode = new StringEX("1");
+            interview.VisitedPerson = new Person("E01");
+            interview.VisiterPerson = new Person("M01");
+            interview.Date = new StringEX("2026-07-01 00:00:00");
+            interview.Address = new StringEX("会议室");
+            interview.Opinion = interview.Advantage = interview.Disadvantage = interview.Suggestion = interview.NeedingTutorContent = new StringEX("");
+            PFInterviewManger manager = new PFInterviewManger();
+            manager.Insert(interview);
+            interview.Address = new StringEX("办公室");
+            manager.Update(interview);
+            manager.Submit(interview);
+            string pk = interview.PK_hr_pf_Interview.Value;
+
+            PFInterview saved = new PFInterview(new GuidEX(pk));
+            Assert.Equal("王经理", saved.VisiterPerson.Name);
+            Assert.Equal("张三", saved.VisitedPerson.Name);
+            Assert.Equal("办公室", saved.Address.ToString());
+            Assert.Equal(Sample.Table, saved.fk_PK_hr_pf_PfTable.Value);
+            Assert.Equal("True", saved.SubmitState.Value);
+            Assert.Equal("True", saved.Vilidate().Value);
+            Assert.Equal("王经理", PFInterviewManger.GetMyPFInterviewList(Sample.Table, "1", "M01").Rows[0]["cPsn_Name"]);
             Assert.Empty(PFInterviewManger.GetMyPFInterviewList(Sample.Table, "1", "E01").Rows);
+            Assert.Equal(pk, manager.GetOtherPFInterviewList(Sample.Table, "1", "E01").Rows[0]["PK_hr_pf_Interview"].ToString());
+            Assert.Empty(manager.GetOtherPFInterviewList(Sample.Table, "1", "M01").Rows);
+            manager.Delete(pk);
+            Assert.Null(manager.GetPFInterview(pk).VisiterPerson);
+
+            // 部门面谈：部门负责人看到
+            interview.PK_hr_pf_Interview = new GuidEX();
+            interview.fk_PK_hr_pf_PfTable = new GuidEX(Sample.DeptTable);
+            interview.TableTypeCode = new StringEX("2");
+            interview.VisitedObject = new Department("D1");
+            manager.Insert(interview);
+            Assert.Equal("研发部", manager.GetOtherPFInterviewList(Sample.DeptTable, "2", "M01").Rows[0]["cDepName"]);
+            Assert.Empty(manager.GetOtherPFInterviewList(Sample.DeptTable, "2", "E02").Rows);
         }
 
         [Fact]

@@ -132,6 +132,21 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
+        public void Job33_Principals()
+        {
+            Sample.Seed();
+            Db.Exec("insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'E02', 1, 0, 0, 1)",
+                "insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'M01', 2, 1, 1, 0)");
+            Principal direct = new Principal(Sample.Table, "1", "E01", "M01");
+            Principal upper = new Principal(Sample.Table, "1", "E01", "E02");
+            Assert.Equal(new object[] { 2, true, true, false, true }, new object[] { direct.Level, direct.IsDirect, direct.CanCheck, direct.CanInterView, direct.IsLeaf });
+            Assert.Equal(new object[] { 1, false, false, true, false }, new object[] { upper.Level, upper.IsDirect, upper.CanCheck, upper.CanInterView, upper.IsLeaf });
+            Assert.Equal(2, Principal.GetPrincipalCount(Sample.Table, "1", "E01"));
+            DataTable all = Principal.GetAllPrincipal(Sample.Table, "1", "E01");
+            Assert.Equal(new object[] { "王经理", "李四" }, new object[] { all.Rows[0]["cPsn_Name"], all.Rows[1]["cPsn_Name"] });
+        }
+
+        [Fact]
         public void Job08_PlansAndTables()
         {
             UFIDA.U8.HR.Framework.UserSession us = Sample.Seed();

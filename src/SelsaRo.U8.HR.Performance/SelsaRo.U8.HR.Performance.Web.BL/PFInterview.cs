@@ -15,6 +15,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		#region 私有成员变量
 
 		private GuidEX _PK_hr_pf_Interview;
+		private GuidEX _fk_PK_hr_pf_PfTable;
 		private StringEX _hrts;
 		private Person _VisitorPerson;
 		private Person _VisitedPerson;
@@ -37,6 +38,24 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public PFInterview(GuidEX PK_PFInterview){
 			this._PK_hr_pf_Interview = PK_PFInterview;
 			this.getPFInterviewByPK(this._PK_hr_pf_Interview);
+		}
+
+		public GuidEX PK_hr_pf_Interview
+		{
+			get { return _PK_hr_pf_Interview; }
+			set { _PK_hr_pf_Interview = value; }
+		}
+
+		public GuidEX fk_PK_hr_pf_PfTable
+		{
+			get { return _fk_PK_hr_pf_PfTable; }
+			set { _fk_PK_hr_pf_PfTable = value; }
+		}
+
+		public StringEX TableTypeCode
+		{
+			get { return _TableTypeCode; }
+			set { _TableTypeCode = value; }
 		}
 
 		public Person VisiterPerson
@@ -125,6 +144,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 				{
 					this._VisitorPerson = new Person(dr["rVisitor"].ToString(),this.UserSession);
 					this._VisitedPerson = new Person(dr["cPsn_Num"].ToString(),this.UserSession) ;
+					this._VisitedObject = new Department(dr["cDepCode"].ToString(),this.UserSession) ;
+					this._fk_PK_hr_pf_PfTable = new GuidEX(dr["fk_PK_hr_pf_PfTable"].ToString());
 					this._TableTypeCode = new StringEX(dr["rTableType"].ToString());
 					this._Date = new StringEX(dr["dDate"].ToString());
 					this._Address =new StringEX(dr["vAddress"].ToString());

@@ -28,7 +28,29 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         public Principal(string tableId, string tableType, string checkee,string user)
         {
-  
+            this._tableId = tableId;
+            this._tableType = tableType;
+            this._checkee = checkee;
+            //层级最高者为直接上级
+            string strSql = string.Format("SELECT A.*, (SELECT MAX(iLevel) FROM hr_pf_Principal B WHERE B.fk_PK_hr_pf_CheckObject=A.fk_PK_hr_pf_CheckObject) AS iTopLevel FROM hr_pf_Principal A WHERE A.fk_PK_hr_pf_CheckObject={0} AND A.cPsn_Num={1}",
+                SqlDb.QuotedStr(GetCheckObjectId(tableId, tableType, checkee)), SqlDb.QuotedStr(user));
+            System.Data.SqlClient.SqlDataReader dr = SqlDb.GetDataReader(strSql);
+            if (dr.Read())
+            {
+                this._level = System.Convert.ToInt32(dr["iLevel"]);
+                this._isDirect = this._level == System.Convert.ToInt32(dr["iTopLevel"]);
+                this._canCheck = SqlDb.IsBool(dr["bCanAudit"]) && System.Convert.ToBoolean(dr["bCanAudit"]);
+                this._canInterView = SqlDb.IsBool(dr["bCanInterview"]) && System.Convert.ToBoolean(dr["bCanInterview"]);
+            }
+            dr.Close();
+        }
+
+        /// <summary>
+        /// 被考评人在量表中的考评对象Id
+        /// </summary>
+        private static string GetCheckObjectId(string tableId, string tableType, string checkee)
+        {
+            return new CheckObject(tableId, tableType, checkee).PK_hr_pf_CheckObject;
         }
 
         /// <summary>
@@ -40,7 +62,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// <returns>量表类型和被考评人对应的考评人数量</returns>
         public static int GetPrincipalCount(string tableId, string tableType, string checkee)
         {
-            return 1;
+            return System.Convert.ToInt32(SqlDb.GetScalar("SELECT COUNT(*) FROM hr_pf_Principal WHERE fk_PK_hr_pf_CheckObject=" + SqlDb.QuotedStr(GetCheckObjectId(tableId, tableType, checkee))));
         }
 
 
@@ -53,8 +75,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// <returns>考评人数量列表</returns>
         public static System.Data.DataTable GetAllPrincipal(string tableId, string tableType, string checkee)
         {
-
-            return null;
+            return SqlDb.GetDataTable("SELECT A.*, B.cPsn_Name FROM hr_pf_Principal A LEFT OUTER JOIN hr_hi_person B ON A.cPsn_Num = B.cPsn_Num WHERE A.fk_PK_hr_pf_CheckObject=" + SqlDb.QuotedStr(GetCheckObjectId(tableId, tableType, checkee)) + " ORDER BY A.iLevel DESC");
         }
         /// <summary>
         /// 是否是叶节点

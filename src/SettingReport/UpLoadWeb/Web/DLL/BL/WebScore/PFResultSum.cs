@@ -62,6 +62,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// </summary>
         public void Save()
         {
+            this.Check();
+            SqlDb.BatchUpdate( this._ScoreSet, "hr_pf_GatherGrade");
         }
 
         /// <summary>
