@@ -168,6 +168,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 string strEmail = "";
                 string strTitle = "";
                 string strMsg = "";
+                string strServer = U8MSMClientAdapter.GetServer(SMSServerKey, SMSServerItem);
 
                 PfTable table = new PfTable(tableId, this.UserSession);
 
@@ -215,7 +216,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     {
                         try
                         {
-                            U8MSMClientAdapter.SendMessage(U8MSMClientAdapter.GetServer(SMSServerKey, SMSServerItem), strMobile + "," + strMsg);
+                            U8MSMClientAdapter.SendMessage(strServer, strMobile + "," + strMsg);
                         }
                         catch (Exception)
                         {
