@@ -120,6 +120,12 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Assert.Equal(Sample.Table, saved.fk_PK_hr_pf_PfTable.Value);
             Assert.Equal("True", saved.SubmitState.Value);
             Assert.Equal("True", saved.Vilidate().Value);
+            // 载入后修改再保存：日期按当前区域的格式写回
+            saved.Opinion = new StringEX("多沟通");
+            manager.Update(saved);
+            PFInterview edited = manager.GetPFInterview(pk);
+            Assert.Equal("多沟通", edited.Opinion.ToString());
+            Assert.Equal(new DateTime(2026, 7, 1), Convert.ToDateTime(edited.Date.ToString()));
             Assert.Equal("王经理", PFInterviewManger.GetMyPFInterviewList(Sample.Table, "1", "M01").Rows[0]["cPsn_Name"]);
             Assert.Empty(PFInterviewManger.GetMyPFInterviewList(Sample.Table, "1", "E01").Rows);
             Assert.Equal(pk, manager.GetOtherPFInterviewList(Sample.Table, "1", "E01").Rows[0]["PK_hr_pf_Interview"].ToString());

@@ -1,5 +1,7 @@
 // SQL Server 及其客户端 System.Data.SqlClient 的替身：把本项目 SQL 中 SQLite 不接受的 T-SQL 写法在执行前改写。
 // 只处理项目用到的几种写法，不是通用的 T-SQL 翻译器。
+// 另把恰为当前区域短日期或常规日期时间格式（"d"、"G"）的引号字面量改成 'yyyy-MM-dd HH:mm:ss'：SQL Server 会把它转成 datetime，SQLite 则原样保存。
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -42,12 +44,23 @@ namespace System.Data.SqlClient
 
         internal static string Adapt(string sql)
         {
+            sql = Regex.Replace(sql, @"'((?:[^']|'')*)'", DateLiteral);
             sql = Regex.Replace(sql, @"\bdbo\.", "", Options);
             sql = Regex.Replace(sql, @"\bisnull\s*\(", "ifnull(", Options);
             sql = Regex.Replace(sql, @"\bconvert\s*\(\s*varchar\s*\(\s*(\d+)\s*\)\s*,\s*([\w.]+)\s*,\s*20\s*\)",
                 "substr(strftime('%Y-%m-%d %H:%M:%S',$2),1,$1)", Options);
             sql = Top(sql);
             return Aliases(sql);
+        }
+
+        private static string DateLiteral(Match m)
+        {
+            DateTime date;
+            if (!DateTime.TryParseExact(m.Groups[1].Value, new string[] { "d", "G" }, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
+            {
+                return m.Value;
+            }
+            return "'" + date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
         }
 
         // select top N ...  =>  select ... limit N（limit 放在该 select 所在括号或语句的末尾）
