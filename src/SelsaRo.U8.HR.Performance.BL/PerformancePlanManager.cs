@@ -68,9 +68,10 @@ namespace SelsaRo.U8.HR.Performance.BL
 		public void AllocateAuth(string accId, string year, string role, string users, bool flag, ref string message)
 		{
 			string missing = "";
-			foreach (string user in users.Split(','))
+			foreach (string item in users.Split(','))
 			{
-				if (user.Trim() == "") continue;
+				string user = item.Trim();
+				if (user == "") continue;
 				string strSql = string.Format("SELECT COUNT(*) FROM hr_hi_person WHERE cPsn_Num={0}", SqlDb.QuotedStr(user));
 				if (Convert.ToInt32(SqlDb.GetScalar(strSql)) == 0)
 				{

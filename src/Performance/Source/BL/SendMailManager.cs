@@ -124,7 +124,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     }
                     catch (Exception ex)
                     {
-                        strErrInfo = ex.Message + "，发送短信不成功！";
+                        strErrInfo += ex.Message + "，发送短信不成功！";
                     }
                 }
                 else if (mode != "0")

@@ -18,7 +18,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string GetServer(string cSubKey, string cItem)
         {
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(cSubKey); string cSN = String.Empty;
-            if (rk != null) cSN = (string)rk.GetValue(cItem);
+            if (rk != null) { cSN = (string)rk.GetValue(cItem); rk.Close(); }
             return cSN;
         }
 

@@ -116,11 +116,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string strSql;
             if(strTableType == "1") {
-                strSql = string.Format("update hr_pf_GradeResult set vGradeResult='" + EscapeSql(vGradeResult) + "',nGradeResult=" + nGradeResult + " where fk_PK_hr_pf_PfTable={0} and fk_PK_hr_pf_Indexes={1} and cPsn_Num={2}",
-                    DataChecker.QuotedStr(strTableId),DataChecker.QuotedStr(strIndexPK), DataChecker.QuotedStr(strCheckeeId));
+                strSql = string.Format("update hr_pf_GradeResult set vGradeResult={3},nGradeResult=" + nGradeResult + " where fk_PK_hr_pf_PfTable={0} and fk_PK_hr_pf_Indexes={1} and cPsn_Num={2}",
+                    DataChecker.QuotedStr(strTableId),DataChecker.QuotedStr(strIndexPK), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGradeResult));
             } else {
-                strSql = string.Format("update hr_pf_GradeResult set vGradeResult='" + EscapeSql(vGradeResult) + "',nGradeResult=" + nGradeResult + " where fk_PK_hr_pf_PfTable={0} and fk_PK_hr_pf_Indexes={1} and cDepCode={2}",
-                    DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strIndexPK), DataChecker.QuotedStr(strCheckeeId));
+                strSql = string.Format("update hr_pf_GradeResult set vGradeResult={3},nGradeResult=" + nGradeResult + " where fk_PK_hr_pf_PfTable={0} and fk_PK_hr_pf_Indexes={1} and cDepCode={2}",
+                    DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strIndexPK), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGradeResult));
             }
             return strSql;
         }
@@ -132,11 +132,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string strSql;
             if(strTableType == "1") {
-                strSql = "update " + TotalResultTableCode + " set " + TotalResultItemCode + "='" + EscapeSql(strValue) + "' where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}";
-                strSql = string.Format(strSql, DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
+                strSql = "update " + TotalResultTableCode + " set " + TotalResultItemCode + "={2} where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}";
+                strSql = string.Format(strSql, DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(strValue));
             } else {
-                strSql = "update " + TotalResultTableCode + " set " + TotalResultItemCode + "='" + EscapeSql(strValue) + "' where fk_PK_hr_pf_PfTable={0} and cDepCode={1}";
-                strSql = string.Format(strSql, DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
+                strSql = "update " + TotalResultTableCode + " set " + TotalResultItemCode + "={2} where fk_PK_hr_pf_PfTable={0} and cDepCode={1}";
+                strSql = string.Format(strSql, DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(strValue));
             }
             return strSql;
         }
@@ -148,9 +148,9 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string strSql;
             if(strTableType == "1") {
-                strSql = string.Format("update hr_pf_TotalResult0001 set vGatherGrade='"+EscapeSql(vGatherGrade)+"' where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
+                strSql = string.Format("update hr_pf_TotalResult0001 set vGatherGrade={2} where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
             } else {
-                strSql = string.Format("update hr_pf_TotalResult0001 set vGatherGrade='" + EscapeSql(vGatherGrade) + "' where fk_PK_hr_pf_PfTable={0} and cDepCode={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
+                strSql = string.Format("update hr_pf_TotalResult0001 set vGatherGrade={2} where fk_PK_hr_pf_PfTable={0} and cDepCode={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
             }
             return strSql;
         }
@@ -162,9 +162,9 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string strSql;
             if(strTableType == "1") {
-                strSql = string.Format("update hr_pf_GatherGrade set vGatherGrade='" + EscapeSql(vGatherGrade) + "',nGatherGrade=" + nGatherGrade + " where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
+                strSql = string.Format("update hr_pf_GatherGrade set vGatherGrade={2},nGatherGrade=" + nGatherGrade + " where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
             } else {
-                strSql = string.Format("update hr_pf_GatherGrade set vGatherGrade='" + EscapeSql(vGatherGrade) + "',nGatherGrade=" + nGatherGrade + " where fk_PK_hr_pf_PfTable={0} and cDepCode={1}", DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
+                strSql = string.Format("update hr_pf_GatherGrade set vGatherGrade={2},nGatherGrade=" + nGatherGrade + " where fk_PK_hr_pf_PfTable={0} and cDepCode={1}", DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
             }
             return strSql;
         }

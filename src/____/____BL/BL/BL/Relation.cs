@@ -95,7 +95,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 					throw new Exception("量表【"+tableId+"】不存在指标【"+index+"】");
 				}
 			}finally{
-				reader.Close();
+				if(reader!=null) reader.Close();
 			}
 			return power;
 		}

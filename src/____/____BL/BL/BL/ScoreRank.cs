@@ -118,6 +118,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 		/// <param name="mode">方式</param>
 		/// <param name="score">分 为数字</param>
 		public NumRank(string mode,string score){
+			ScoreModeCode = mode;
 			ScoreMode = new NumMode(mode);
 			ActualScore = score;
 			if(SqlDb.IsNum(score)){

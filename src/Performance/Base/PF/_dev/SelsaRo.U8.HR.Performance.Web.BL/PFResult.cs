@@ -57,6 +57,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 str2 = dataReader["cItemCode"].ToString();
             }
             dataReader.Close();
+            if (str == "") return;  //指标没有对应的总结果表列
             if (tableType == "1")
             {
                 sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cPsn_Num={4}", new object[] { str, str2, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee) });
