@@ -29,7 +29,6 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Assert.Null(new Person("M01").Code);
 
             DataSet ds = SqlDb.GetDataSet("select * from department");
-            ds.Tables[0].TableName = "Table";
             ds.Tables[0].Rows[0]["cDepName"] = "产品部";
             SqlDb.BatchUpdate(ds, "select * from department");
             Assert.Equal("产品部", new Department("D1").Name);

@@ -49,6 +49,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             first["nPower"] = 0.6;
             AddGoal(goals, "培训新人", 0.4);
             manager.Save(goals);
+            manager.Save(goals);
             Assert.Equal(2, Goals().UIGridSet.Rows.Count);
 
             string pk = first["PK_hr_pf_WorkGoal"].ToString();
@@ -67,6 +68,13 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Assert.Equal(3, Db.Scalar("select count(*) from hr_pf_WorkGoal"));
 
             Db.Exec("insert into hr_pf_ProgressReport (fk_PK_hr_pf_PfTable, fk_PK_hr_pf_WorkGoal) values ('" + Sample.Table + "', '" + pk + "')");
+            // 目标已被他人改动，更新失败：已删目标的进度报告仍在
+            goals = Goals();
+            goals.UIGridSet.Select("vGoalName='上线新系统'")[0].Delete();
+            goals.UIGridSet.Select("vGoalName='写文档'")[0]["vGoalCode"] = "3";
+            Db.Exec("update hr_pf_WorkGoal set vGoalCode='9' where vGoalName='写文档'");
+            Assert.ThrowsAny<Exception>(() => manager.Update(goals));
+            Assert.Equal(1, Db.Scalar("select count(*) from hr_pf_ProgressReport"));
             goals = Goals();
             goals.UIGridSet.Select("vGoalName='写文档'")[0].Delete();
             goals.UIGridSet.Select("vGoalName='上线新系统'")[0].Delete();

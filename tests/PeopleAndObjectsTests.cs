@@ -32,6 +32,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Sample.Seed();
             Assert.Equal("2020-03-04", new Department("D1").BeginDate);
             Assert.Equal("研发部", new DepartmentInfoManger().GetDepartmentInfo("D1").cDepName);
+            Db.Exec("insert into department (cDepCode, cDepName) values ('D2', '市场部')");
+            Assert.Equal("", new DepartmentInfoManger().GetDepartmentInfo("D2").dDepBeginDate);
             Assert.Equal("D1", new JobInfoManger().GetJobInfo("J1").cDepCode);
             PersonInfo info = new PersonInfoManger().GetPersonInfo("E01");
             Assert.Equal("研发部", info.cDepName);

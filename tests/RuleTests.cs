@@ -81,11 +81,14 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             Sample.Evaluate("M01", 80);
             PFTableDetail detail = EntityBuilder.GetPFTableDetail(Sample.Table, "1", "E01");
             Row(detail, Sample.I2, "2")["cPsn_Name"] = "李四";
+            // 页面回传的考评人编码与原值相同(另一个字符串对象)：其已录入的分数保留
+            Row(detail, Sample.I1, "2")["rCheckPerson"] = new string("M01".ToCharArray());
             new TableDtlManager().Save(detail);
 
             Assert.Equal("2", new PfPlan(Sample.Plan).rPlanState);
             Assert.False(new CheckObject(Sample.Table, "1", "E01").bReleaseState);
             Assert.Equal("E02", Db.Scalar("select rCheckPerson from hr_pf_EVGrade where fk_PK_hr_pf_Indexes='" + Sample.I2 + "'"));
+            Assert.Equal("80", Db.Scalar("select vStandardValue from hr_pf_EVGrade where rCheckPerson='M01' and fk_PK_hr_pf_Indexes='" + Sample.I1 + "'"));
             Assert.Equal(1, Db.Scalar("select count(*) from hr_pf_WordScore where rCheckPerson='E02' and bSubmitState=0"));
             Assert.Equal(0, Db.Scalar("select count(*) from hr_pf_WordScore where bSubmitState=1"));
         }

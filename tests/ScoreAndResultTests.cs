@@ -146,8 +146,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             num.nMinValue = 50;
             num.nMaxValue = 150;
             Assert.Equal(50f, PFNumModeManger.percentValue(num, 100));
-            Assert.Equal(50f, PFNumModeManger.percentValue(num, 10));
-            Assert.Equal(150f, PFNumModeManger.percentValue(num, 200));
+            Assert.Equal(0f, PFNumModeManger.percentValue(num, 10));
+            Assert.Equal(100f, PFNumModeManger.percentValue(num, 200));
             Assert.Equal(100f, PFNumModeManger.nPercent2GradeValue(num, 50));
             Assert.Equal(150f, PFNumModeManger.nPercent2GradeValue(num, 120));
             Assert.Equal(50f, PFNumModeManger.nPercent2GradeValue(num, -10));
@@ -156,8 +156,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
             PFCharMode chars = new PFCharMode();
             chars.nMinValue = 40;
             chars.nMaxValue = 90;
-            Assert.Equal(40f, PFCharModeManger.percentValue(chars, 30f));
-            Assert.Equal(90f, PFCharModeManger.percentValue(chars, 95f));
+            Assert.Equal(0f, PFCharModeManger.percentValue(chars, 30f));
+            Assert.Equal(100f, PFCharModeManger.percentValue(chars, 95f));
             Assert.Equal(90f, PFCharModeManger.nPercent2GradeValue(chars, 130));
             Assert.Equal(40f, PFCharModeManger.nPercent2GradeValue(chars, -5));
         }

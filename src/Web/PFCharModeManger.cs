@@ -255,11 +255,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
             if (nGradeValue< clsCharMode.nMinValue)
             {
-                return clsCharMode.nMinValue;
+                return 0;
             }
             if (nGradeValue>clsCharMode.nMaxValue)
             {
-                return (float)Math.Round(clsCharMode.nMaxValue, 2, MidpointRounding.AwayFromZero);
+                return 100;
             }
 
             fGrade = (float)Math.Round(100 * (nGradeValue - clsCharMode.nMinValue) / (clsCharMode.nMaxValue - clsCharMode.nMinValue), 2, MidpointRounding.AwayFromZero);

@@ -49,18 +49,6 @@ namespace System.Data.SqlClient
             }
         }
 
-        public int Update(DataSet dataSet)
-        {
-            try
-            {
-                return _Inner.Update(dataSet);
-            }
-            catch (SqliteException err)
-            {
-                throw new SqlException(err.Message, err);
-            }
-        }
-
         public int Update(DataTable dataTable)
         {
             try

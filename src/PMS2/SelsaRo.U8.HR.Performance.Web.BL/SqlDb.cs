@@ -276,7 +276,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 SqlDataAdapter adapter = new SqlDataAdapter();
                 adapter.SelectCommand = new SqlCommand(selectStr, connection);
                 SqlCommandBuilder builder = new SqlCommandBuilder(adapter);
-                adapter.Update(ds);
+                adapter.Update(ds.Tables[0]);
             }
             catch (Exception err)
             {

@@ -55,11 +55,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			float fNum = 0;
 			if(nGradeValue < clsNumMode.nMinValue)
 			{
-				return clsNumMode.nMinValue;
+				return 0;
 			}
 			else if(nGradeValue > clsNumMode.nMaxValue)
 			{
-				return (float)Math.Round(clsNumMode.nMaxValue,2,MidpointRounding.AwayFromZero);
+				return 100;
 			}
 			else
 			{

@@ -136,7 +136,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     dep.cDepProp = dr["cDepProp"].ToString();
                     dep.vAuthorizeDoc = dr["vAuthorizeDoc"].ToString();
                     dep.vAuthorizeUnit = dr["vAuthorizeUnit"].ToString();
-                    dep.dDepBeginDate = Convert.ToDateTime(dr["dDepBeginDate"]).Date.ToShortDateString();
+                    dep.dDepBeginDate = dr["dDepBeginDate"] == DBNull.Value ? "" : Convert.ToDateTime(dr["dDepBeginDate"]).Date.ToShortDateString();
                     dep.cDepAddress = dr["cDepAddress"].ToString();
                     dep.cDepPhone = dr["cDepPhone"].ToString();
                     dep.cDepFax = dr["cDepFax"].ToString();

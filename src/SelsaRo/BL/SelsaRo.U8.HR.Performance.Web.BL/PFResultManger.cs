@@ -461,6 +461,9 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                         #endregion
 
                     }
+                    //有指标分数不合法时不写汇总结果
+                    if (exceptionMsg != "")
+                        throw new Exception(exceptionMsg);
                     //评分模式转换
                     string scoreValue = "";
                     if (clsPFResult.PlanGradeMode.rGradeModeType == "1")
@@ -1127,11 +1130,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 session = this.GetDbSession();
                 session.Open();
 
-                //1 修改考评结果表
-                Update(clsPFResult);
-                //2 修改量表结果及审核状态
-                session.BatchUpdate(clsPFResult.UIGridSet, clsPFResult.TableCode);
+                //1 修改量表结果及审核状态（须在 Update 接受更改之前，此后已无修改过的行）
                 AuditUpdateTotalResultXXXX(clsPFResult, isAudit);
+                //2 修改考评结果表
+                Update(clsPFResult);
+                session.BatchUpdate(clsPFResult.UIGridSet, clsPFResult.TableCode);
                 clsPFResult.UIGridSet.AcceptChanges();
 
                 
@@ -1478,11 +1481,11 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                                     DataChecker.QuotedStr(attr.rStandard),
                                     DataChecker.QuotedStr(strObjCode));
                             }
-                        }
-                        session.Exec(strSql);
-                    }
-                    session.Exec(PFResultSQL.UpdateTotalResultXXXX(tableId, tableType,
+                            session.Exec(strSql);
+                            session.Exec(PFResultSQL.UpdateTotalResultXXXX(tableId, tableType,
                                     checkeeId, attr.TableCode, attr.ItemCode, tmpScore));
+                        }
+                    }
                 }
             }
             catch (Exception err)

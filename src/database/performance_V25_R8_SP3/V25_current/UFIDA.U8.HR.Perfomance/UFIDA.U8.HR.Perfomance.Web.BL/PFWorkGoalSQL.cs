@@ -175,6 +175,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		{
 
 			DataTable dt2Check = clsPFWorkGoal.UIGridSet.GetChanges();
+			if (dt2Check == null) return;  //没有任何修改
 			foreach(DataRow dr in dt2Check.Rows)
 			{
 				if (dr.RowState != DataRowState.Deleted)
@@ -201,6 +202,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		private void Check(PFWorkGoal clsPFWorkGoal)
 		{
 			DataTable dt2Check = clsPFWorkGoal.UIGridSet.GetChanges();
+			if (dt2Check == null) return;  //没有任何修改
 			foreach(DataRow dr in dt2Check.Rows)
 			{
 				if (dr.RowState != DataRowState.Deleted)
@@ -492,6 +494,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public void Update(PFWorkGoal objPFWorkGoal)
 		{
 			UFIDA.U8.HR.Framework.DbAccess.IDbSession dbSession = null;
+			//删除进度报告与更新目标同在一个事务中：更新失败时进度报告不被删除
+			System.Transactions.TransactionScope scope = new System.Transactions.TransactionScope();
             //** 主键
 			string WorkGoalPK;
 			string strSqlBase;
@@ -510,6 +514,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 					}
 				}
 				dbSession.BatchUpdate(objPFWorkGoal.UIGridSet, objPFWorkGoal.TableCode);
+				scope.Complete();
 				objPFWorkGoal.UIGridSet.AcceptChanges();
 			}
 			catch (Exception ex)
@@ -519,6 +524,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			finally
 			{
 				dbSession.Close();
+				scope.Dispose();
 			}
 		}
 		/// <summary>

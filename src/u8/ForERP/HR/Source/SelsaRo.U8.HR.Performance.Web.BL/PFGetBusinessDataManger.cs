@@ -191,7 +191,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                             EvIndexFormulas.Add(strIndex + "_" + _tableId, oSql);
                         }
 
-                        sql = sql + GetSqlRef(oSql, _Checkee, _tableId, strIndex, bDept, "ndependence") + ";";
+                        if (oSql != null) //公式不能转换的指标不计算
+                            sql = sql + GetSqlRef(oSql, _Checkee, _tableId, strIndex, bDept, "ndependence") + ";";
 
                     }
                     if (sql.Trim().Length > 0)
@@ -219,7 +220,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                                 oSql = GetHRQueryItem(strIndex, strQueryClass, bDept, true);
                                 CaIndexFormulas.Add(strIndex + "_" + _tableId, oSql);
                             }
-                            sql = sql + GetSql(oSql, _Checkee, _tableId, strIndex, bDept, "vGraderesult") + ";";
+                            if (oSql != null) //公式不能转换的指标不计算
+                                sql = sql + GetSql(oSql, _Checkee, _tableId, strIndex, bDept, "vGraderesult") + ";";
                         }
                         if (sql.Trim().Length > 0)
                         {
@@ -310,7 +312,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                         //查询
                         HRQueryDefine.clsSqlPart oSql = GetHRQueryItem(strIndex, strQueryClass, bDept, true);
 
-                        sql = sql  + GetSql(oSql, _Checkee, _tableId, strIndex, bDept, "vGraderesult") + ";";
+                        if (oSql != null) //公式不能转换的指标不计算
+                            sql = sql  + GetSql(oSql, _Checkee, _tableId, strIndex, bDept, "vGraderesult") + ";";
 
                     }
                     if (sql.Trim().Length > 0)
@@ -584,7 +587,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 if (bDept == true)
                 {
                     sql = "SELECT top 1 " + oSqlPart.strSelect + " from " + oSqlPart.strFrom + " where department.cdepcode =" + DataChecker.QuotedStr(checkee) + " " + sqlWhere;
-                    result = dbSession.GetScalar(sql).ToString();
+                    result = Convert.ToString(dbSession.GetScalar(sql));
 
                     sql = "select rgrademodetype from hr_pf_grademode,hr_pf_tableindex,hr_pf_graderesult " +
                         " where hr_pf_tableindex.rgrademode=hr_pf_grademode.pk_hr_pf_grademode" + sqlSingleIndex;
@@ -635,7 +638,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 else
                 {
                     sql = "SELECT top 1 " + oSqlPart.strSelect + " from " + oSqlPart.strFrom + " where hr_hi_person.cpsn_num =" + DataChecker.QuotedStr(checkee) + " " + sqlWhere;
-                    result = (dbSession.GetScalar(sql)).ToString();
+                    result = Convert.ToString(dbSession.GetScalar(sql));
                     sql = "select rgrademodetype from hr_pf_grademode,hr_pf_tableindex,hr_pf_graderesult " +
                         " where hr_pf_tableindex.rgrademode=hr_pf_grademode.pk_hr_pf_grademode" + sqlSingleIndex;
                     iGradeMode = Convert.ToInt16(dbSession.GetScalar(sql));

@@ -557,8 +557,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
                         if ( dr.RowState == DataRowState.Modified)
                         {
-                            if (dr["rCheckPerson", DataRowVersion.Original]
-                                != dr["rCheckPerson", DataRowVersion.Current])
+                            if (!dr["rCheckPerson", DataRowVersion.Original]
+                                .Equals(dr["rCheckPerson", DataRowVersion.Current]))
                             {
                                 drChanged["rCheckPerson"] = dr["rCheckPerson", DataRowVersion.Current];
                                 drChanged["rCheckRelation"] = dr["rCheckRelation", DataRowVersion.Current];
