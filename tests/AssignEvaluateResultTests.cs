@@ -8,7 +8,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
     public class AssignEvaluateResultTests
     {
         [Fact]
-        public void Job10_AssignEvaluators()
+        public void AssignEvaluators()
         {
             Sample.Seed();
             Db.Exec("insert into hr_pf_CheckObject (PK_hr_pf_CheckObject, fk_PK_hr_pf_PfTable, rPerson, bReleaseState, bAuditState, nObjectState) values ('55555555-0000-0000-0000-000000000003', '" + Sample.Table + "', 'E02', 0, 0, 1)");
@@ -29,7 +29,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job11_Evaluate()
+        public void Evaluate()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -52,7 +52,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job12_Results()
+        public void Results()
         {
             Sample.Seed();
             Sample.AssignAndRelease();

@@ -7,7 +7,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
     public class DataAccessTests
     {
         [Fact]
-        public void Job32_DataAccess()
+        public void DataAccess()
         {
             Sample.Seed();
             SqlDb.Exec("update hr_hi_person set cPsnOSeat='A1' where cPsn_Num='E01'");

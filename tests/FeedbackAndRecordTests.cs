@@ -20,7 +20,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job16_FeedBack()
+        public void FeedBack()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -69,7 +69,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job17_Attachments()
+        public void Attachments()
         {
             Sample.Seed();
             AttachedFile file = new AttachedFile();
@@ -95,7 +95,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job20_Interviews()
+        public void Interviews()
         {
             Sample.Seed();
             PFInterview interview = new PFInterview();
@@ -144,7 +144,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job21_ReadingPowers()
+        public void ReadingPowers()
         {
             UFIDA.U8.HR.Framework.UserSession us = Sample.Seed();
             PFPowerRead read = new PFPowerRead(Sample.ReadSchema, us);
@@ -157,7 +157,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job22_ReferenceValues()
+        public void ReferenceValues()
         {
             Sample.Seed();
             Db.Exec("insert into hr_sys_itemdict values ('hr_hi_person', 'cDept_num', 'department')",

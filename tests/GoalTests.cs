@@ -38,7 +38,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job30_WorkGoals()
+        public void WorkGoals()
         {
             Sample.Seed();
             PFWorkGoalManger manager = new PFWorkGoalManger();
@@ -118,7 +118,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job29_ProgressReports()
+        public void ProgressReports()
         {
             Sample.Seed();
             PFWorkGoal goals = Goals();

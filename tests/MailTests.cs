@@ -16,7 +16,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job23_MailTextsAndRecipients()
+        public void MailTextsAndRecipients()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -46,7 +46,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job24_SendingNotices()
+        public void SendingNotices()
         {
             Sample.Seed();
             Db.Exec("update hr_hi_person set cPsnEmail='m01@example.com' where cPsn_Num='M01'", "update hr_hi_person set cPsnMobilePhone='13900000002' where cPsn_Num='E02'");

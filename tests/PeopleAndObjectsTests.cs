@@ -9,7 +9,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
     public class PeopleAndObjectsTests
     {
         [Fact]
-        public void Job01_People()
+        public void People()
         {
             Sample.Seed();
             Person person = new Person("E01");
@@ -27,7 +27,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job02_Departments()
+        public void Departments()
         {
             Sample.Seed();
             Assert.Equal("2020-03-04", new Department("D1").BeginDate);
@@ -41,7 +41,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job03_CheckObjects()
+        public void CheckObjects()
         {
             Sample.Seed();
             CheckObject co = new CheckObject(Sample.Table, "1", "E01");
@@ -68,7 +68,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job04_CheckeesToEvaluate()
+        public void CheckeesToEvaluate()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -85,7 +85,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job05_Evaluators()
+        public void Evaluators()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -99,7 +99,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job06_SignedInUser()
+        public void SignedInUser()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -113,7 +113,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job07_Permissions()
+        public void Permissions()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -134,7 +134,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job33_Principals()
+        public void Principals()
         {
             Sample.Seed();
             Db.Exec("insert into hr_pf_Principal values ('" + Sample.CheckObject + "', '" + Sample.Table + "', 'E02', 1, 0, 0, 1)",
@@ -149,7 +149,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job08_PlansAndTables()
+        public void PlansAndTables()
         {
             UFIDA.U8.HR.Framework.UserSession us = Sample.Seed();
             PfPlan plan = new PfPlan(Sample.Plan, us);
@@ -181,7 +181,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job09_IndexesAndRelations()
+        public void IndexesAndRelations()
         {
             Sample.Seed();
             Index index = new Index(Sample.Table, Sample.I1);

@@ -39,7 +39,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job13_ScoreArithmetic()
+        public void ScoreArithmetic()
         {
             Evaluated();
             Assert.Equal(83f, Score.GetIndexScore(Sample.Table, "1", Sample.I1, "E01"));
@@ -86,7 +86,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job14_GradeModesSqlDb()
+        public void GradeModesSqlDb()
         {
             Sample.Seed();
             Assert.Equal("81.80", new NumMode(Sample.NumMode).ToActualScore(81.8f));
@@ -125,7 +125,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job15_GradeModesFramework()
+        public void GradeModesFramework()
         {
             Sample.Seed();
             PFGradeMode num = new PFGradeModeManger().GetPFGradeMode(Sample.NumMode);
@@ -163,7 +163,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job18_ResultDetails()
+        public void ResultDetails()
         {
             Evaluated();
             const string I3 = "33333333-0000-0000-0000-000000000003";
@@ -189,7 +189,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job19_IndexInfo()
+        public void IndexInfo()
         {
             Evaluated();
             PFIndexInfo info = new PFIndexInfoManger().GetPFIndexInfo(Sample.Table, Sample.I1);
@@ -211,7 +211,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job31_ResultSql()
+        public void ResultSql()
         {
             UFIDA.U8.HR.Framework.UserSession us = Sample.Seed();
             Db.Exec("insert into hr_pf_GatherGrade (fk_PK_hr_pf_PfTable, cDepCode) values ('" + Sample.DeptTable + "', 'D1')");

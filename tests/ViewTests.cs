@@ -7,7 +7,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
     public class ViewTests
     {
         [Fact]
-        public void Job25_ProcessView()
+        public void ProcessView()
         {
             Sample.Seed();
             Sample.AssignAndRelease();
@@ -37,7 +37,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job26_WorkReport()
+        public void WorkReport()
         {
             Sample.Seed();
             PFWorkReportManger report = new PFWorkReportManger(Sample.Table, "1", "E01");
@@ -52,7 +52,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job27_EvaluationView()
+        public void EvaluationView()
         {
             Sample.Seed();
             EvaluateViewManager manager = new EvaluateViewManager();
@@ -76,7 +76,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL.Tests
         }
 
         [Fact]
-        public void Job28_ResultCards()
+        public void ResultCards()
         {
             Sample.Seed();
             Db.Exec("insert into hr_bd_rpt values (1, '考核结果卡', 2, 'hr_pf_TotalResult0001')",
