@@ -64,13 +64,13 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             }
             if (this._bIsDepFeedBack)
             {
-                CheckObject obj2 = new CheckObject(this._fk_PK_hr_pf_PfTable, "2", this._cDepCode);
-                if (!obj2.bAuditState)
+                CheckObject department = new CheckObject(this._fk_PK_hr_pf_PfTable, "2", this._cDepCode);
+                if (!department.bAuditState)
                 {
-                    throw new Exception(string.Format("部门【{0}】的考评结果还没有审核，不能填写反馈!", obj2.ObjectName));
+                    throw new Exception(string.Format("部门【{0}】的考评结果还没有审核，不能填写反馈!", department.ObjectName));
                 }
             }
-            if ((((this._vCheckOpinion == "") && (this._vOpinionForSup == "")) && ((this._vWantTraining == "") && (this._vWantHelp == ""))) && ((this._vNextWork == "") && (this._vOtherOpinion == "")))
+            if (this._vCheckOpinion == "" && this._vOpinionForSup == "" && this._vWantTraining == "" && this._vWantHelp == "" && this._vNextWork == "" && this._vOtherOpinion == "")
             {
                 throw new Exception("请至少填写一项反馈意见!");
             }
@@ -95,24 +95,24 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             }
             if (tableType == "1")
             {
-                CheckObject obj2 = new CheckObject(tableId, tableType, user);
-                if (!obj2.bAuditState)
+                CheckObject checkObject = new CheckObject(tableId, tableType, user);
+                if (!checkObject.bAuditState)
                 {
                     throw new Exception("您的考评结果还没有审核,不能提交反馈意见!");
                 }
             }
             else
             {
-                bool flag = false;
-                foreach (CheckObject obj3 in Checker.GetSelfDpt(tableId, user))
+                bool audited = false;
+                foreach (CheckObject department in Checker.GetSelfDpt(tableId, user))
                 {
-                    if (obj3.bAuditState)
+                    if (department.bAuditState)
                     {
-                        flag = true;
+                        audited = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!audited)
                 {
                     throw new Exception("您部门的考评结果还没有审核,不能提交反馈意见!");
                 }
@@ -144,8 +144,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         public static void Delete(string id)
         {
-            PFFeedBack back = new PFFeedBack(id);
-            if (back.bSubmitState)
+            PFFeedBack feedBack = new PFFeedBack(id);
+            if (feedBack.bSubmitState)
             {
                 throw new Exception("反馈已提交，不能删除!");
             }
@@ -170,35 +170,35 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         public static DataTable GetOtherFeedBackList(string tableId, string tableType, string user)
         {
-            string str = "";
-            User user2 = new User(tableId, tableType, user);
-            foreach (CheckObject obj2 in user2.GetCheckeesManaged())
+            string feedBackPsns = "";
+            User currentUser = new User(tableId, tableType, user);
+            foreach (CheckObject checkee in currentUser.GetCheckeesManaged())
             {
                 if (tableType == "1")
                 {
-                    str = str + SqlDb.QuotedStr(obj2.ObjectCode) + ",";
+                    feedBackPsns = feedBackPsns + SqlDb.QuotedStr(checkee.ObjectCode) + ",";
                 }
                 else
                 {
-                    str = str + SqlDb.QuotedStr(obj2.rDptCheckPsn) + ",";
+                    feedBackPsns = feedBackPsns + SqlDb.QuotedStr(checkee.rDptCheckPsn) + ",";
                 }
             }
-            if (str.Length > 0)
+            if (feedBackPsns.Length > 0)
             {
-                str = str.Substring(0, str.Length - 1);
+                feedBackPsns = feedBackPsns.Substring(0, feedBackPsns.Length - 1);
             }
             else
             {
-                str = "''";
+                feedBackPsns = "''";
             }
             string sql = "";
             if (tableType == "1")
             {
-                sql = string.Format("SELECT hr_v_personInfo.*, hr_pf_FeedBack.* FROM hr_pf_FeedBack LEFT OUTER JOIN hr_v_personInfo ON hr_pf_FeedBack.rFeedBackPsn = hr_v_personInfo.cPsn_Num WHERE fk_PK_hr_pf_PfTable={0} AND rFeedBackPsn<>{1} AND bSubmitState=1 AND rFeedBackPsn IN ({2})", new object[] { SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user), str });
+                sql = string.Format("SELECT hr_v_personInfo.*, hr_pf_FeedBack.* FROM hr_pf_FeedBack LEFT OUTER JOIN hr_v_personInfo ON hr_pf_FeedBack.rFeedBackPsn = hr_v_personInfo.cPsn_Num WHERE fk_PK_hr_pf_PfTable={0} AND rFeedBackPsn<>{1} AND bSubmitState=1 AND rFeedBackPsn IN ({2})", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user), feedBackPsns);
             }
             else
             {
-                sql = string.Format("SELECT Department.*, hr_pf_FeedBack.*, CONVERT(varchar(10), Department.dDepBeginDate, 20) AS DptBeginDate FROM hr_pf_FeedBack LEFT OUTER JOIN Department ON hr_pf_FeedBack.cDepCode = Department.cDepCode WHERE fk_PK_hr_pf_PfTable={0} AND rFeedBackPsn<>{1} AND bSubmitState=1 AND rFeedBackPsn IN ({2})", new object[] { SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user), str });
+                sql = string.Format("SELECT Department.*, hr_pf_FeedBack.*, CONVERT(varchar(10), Department.dDepBeginDate, 20) AS DptBeginDate FROM hr_pf_FeedBack LEFT OUTER JOIN Department ON hr_pf_FeedBack.cDepCode = Department.cDepCode WHERE fk_PK_hr_pf_PfTable={0} AND rFeedBackPsn<>{1} AND bSubmitState=1 AND rFeedBackPsn IN ({2})", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user), feedBackPsns);
             }
             return SqlDb.GetDataTable(sql);
         }
@@ -206,17 +206,17 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public void Insert()
         {
             this.Check();
-            int num = 0;
+            int submitState = 0;
             if (this._bSubmitState)
             {
-                num = 1;
+                submitState = 1;
             }
-            int num2 = 0;
+            int isDepFeedBack = 0;
             if (this._bIsDepFeedBack)
             {
-                num2 = 1;
+                isDepFeedBack = 1;
             }
-            string sql = "INSERT INTO hr_pf_FeedBack (PK_hr_pf_FeedBack, rFeedBackPsn, cDepCode,bIsDepFeedBack,vCheckOpinion,vOpinionForSup,vWantTraining,vWantHelp,vNextWork, vOtherOpinion,bSubmitState, fk_PK_hr_pf_PfTable, vRemark)" + "VALUES(" + SqlDb.QuotedStr(this._PK_hr_pf_FeedBack) + "," + SqlDb.QuotedStr(this._rFeedBackPsn) + "," + SqlDb.QuotedStr(this._cDepCode) + "," + num2 + "," + SqlDb.QuotedStr(this._vCheckOpinion) + "," + SqlDb.QuotedStr(this._vOpinionForSup) + "," + SqlDb.QuotedStr(this._vWantTraining) + "," + SqlDb.QuotedStr(this._vWantHelp) + "," + SqlDb.QuotedStr(this._vNextWork) + "," + SqlDb.QuotedStr(this._vOtherOpinion) + "," + num + "," + SqlDb.QuotedStr(this._fk_PK_hr_pf_PfTable) + "," + SqlDb.QuotedStr(this._vRemark) + ")";
+            string sql = "INSERT INTO hr_pf_FeedBack (PK_hr_pf_FeedBack, rFeedBackPsn, cDepCode,bIsDepFeedBack,vCheckOpinion,vOpinionForSup,vWantTraining,vWantHelp,vNextWork, vOtherOpinion,bSubmitState, fk_PK_hr_pf_PfTable, vRemark)" + "VALUES(" + SqlDb.QuotedStr(this._PK_hr_pf_FeedBack) + "," + SqlDb.QuotedStr(this._rFeedBackPsn) + "," + SqlDb.QuotedStr(this._cDepCode) + "," + isDepFeedBack + "," + SqlDb.QuotedStr(this._vCheckOpinion) + "," + SqlDb.QuotedStr(this._vOpinionForSup) + "," + SqlDb.QuotedStr(this._vWantTraining) + "," + SqlDb.QuotedStr(this._vWantHelp) + "," + SqlDb.QuotedStr(this._vNextWork) + "," + SqlDb.QuotedStr(this._vOtherOpinion) + "," + submitState + "," + SqlDb.QuotedStr(this._fk_PK_hr_pf_PfTable) + "," + SqlDb.QuotedStr(this._vRemark) + ")";
             SqlDb.Exec(sql);
         }
 
@@ -230,18 +230,18 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             {
                 throw new Exception("计划已关闭，不能提交反馈!");
             }
-            string sql = "" + "UPDATE hr_pf_FeedBack SET bSubmitState=1 WHERE PK_hr_pf_FeedBack=" + SqlDb.QuotedStr(this._PK_hr_pf_FeedBack);
+            string sql = "UPDATE hr_pf_FeedBack SET bSubmitState=1 WHERE PK_hr_pf_FeedBack=" + SqlDb.QuotedStr(this._PK_hr_pf_FeedBack);
             SqlDb.Exec(sql);
             this._bSubmitState = true;
         }
 
         public void Update()
         {
-            if ((((this._vCheckOpinion == "") && (this._vOpinionForSup == "")) && ((this._vWantTraining == "") && (this._vWantHelp == ""))) && ((this._vNextWork == "") && (this._vOtherOpinion == "")))
+            if (this._vCheckOpinion == "" && this._vOpinionForSup == "" && this._vWantTraining == "" && this._vWantHelp == "" && this._vNextWork == "" && this._vOtherOpinion == "")
             {
                 throw new Exception("请至少填写一项反馈意见!");
             }
-            string sql = "" + "UPDATE hr_pf_FeedBack SET vCheckOpinion =" + SqlDb.QuotedStr(this._vCheckOpinion) + ",vOpinionForSup =" + SqlDb.QuotedStr(this._vOpinionForSup) + ",vWantTraining =" + SqlDb.QuotedStr(this._vWantTraining) + ",vWantHelp =" + SqlDb.QuotedStr(this._vWantHelp) + ",vNextWork =" + SqlDb.QuotedStr(this._vNextWork) + ",vOtherOpinion =" + SqlDb.QuotedStr(this._vOtherOpinion) + ",vRemark =" + SqlDb.QuotedStr(this._vRemark) + " WHERE PK_hr_pf_FeedBack = " + SqlDb.QuotedStr(this._PK_hr_pf_FeedBack);
+            string sql = "UPDATE hr_pf_FeedBack SET vCheckOpinion =" + SqlDb.QuotedStr(this._vCheckOpinion) + ",vOpinionForSup =" + SqlDb.QuotedStr(this._vOpinionForSup) + ",vWantTraining =" + SqlDb.QuotedStr(this._vWantTraining) + ",vWantHelp =" + SqlDb.QuotedStr(this._vWantHelp) + ",vNextWork =" + SqlDb.QuotedStr(this._vNextWork) + ",vOtherOpinion =" + SqlDb.QuotedStr(this._vOtherOpinion) + ",vRemark =" + SqlDb.QuotedStr(this._vRemark) + " WHERE PK_hr_pf_FeedBack = " + SqlDb.QuotedStr(this._PK_hr_pf_FeedBack);
             SqlDb.Exec(sql);
         }
 

@@ -19,10 +19,10 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         public void Save(string checkee, string score)
         {
-            CheckObject obj2 = new CheckObject(this._TableId, this._TableType, checkee);
-            if (obj2.bAuditState)
+            CheckObject checkObject = new CheckObject(this._TableId, this._TableType, checkee);
+            if (checkObject.bAuditState)
             {
-                throw new Exception("考评对象【" + obj2.ObjectName + "】的考评结果已审核，不能进行修改!");
+                throw new Exception("考评对象【" + checkObject.ObjectName + "】的考评结果已审核，不能进行修改!");
             }
             string filterExpression = "";
             if (this._TableType == "1")
@@ -47,24 +47,24 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         private static void SaveToIndexRst(string tableId, string tableType, string checkee, string index, string score)
         {
-            string str = "";
-            string str2 = "";
+            string tableCode = "";
+            string itemCode = "";
             string sql = string.Format("SELECT * FROM hr_pf_indexsource WHERE fk_PK_hr_pf_Indexes={0} AND cTableCode LIKE 'hr_pf_totalresult%'", SqlDb.QuotedStr(index));
             SqlDataReader dataReader = SqlDb.GetDataReader(sql);
             if (dataReader.Read())
             {
-                str = dataReader["cTableCode"].ToString();
-                str2 = dataReader["cItemCode"].ToString();
+                tableCode = dataReader["cTableCode"].ToString();
+                itemCode = dataReader["cItemCode"].ToString();
             }
             dataReader.Close();
-            if (str == "") return;  //指标没有对应的总结果表列
+            if (tableCode == "") return;  //指标没有对应的总结果表列
             if (tableType == "1")
             {
-                sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cPsn_Num={4}", new object[] { str, str2, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee) });
+                sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cPsn_Num={4}", tableCode, itemCode, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
             }
             else
             {
-                sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cDepCode={4}", new object[] { str, str2, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee) });
+                sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cDepCode={4}", tableCode, itemCode, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
             }
             SqlDb.Exec(sql);
         }
@@ -99,19 +99,19 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             foreach (DataRow row in rowArray)
             {
                 string indexId = row["fk_PK_hr_pf_Indexes"].ToString();
-                float num = Score.GetIndexScore(this._TableId, this._TableType, indexId, checkee);
+                float indexScore = Score.GetIndexScore(this._TableId, this._TableType, indexId, checkee);
                 ScoreMode scoreMode = ScoreModeFactory.GetScoreMode(this._TableId, this._TableType, indexId, checkee);
-                string score = scoreMode.ToActualScore(num);
-                row["nGradeResult"] = num;
+                string score = scoreMode.ToActualScore(indexScore);
+                row["nGradeResult"] = indexScore;
                 row["vGradeResult"] = score;
                 SaveToIndexRst(this._TableId, this._TableType, checkee, indexId, score);
             }
             SqlDb.BatchUpdate(this._ScoreSet, "hr_pf_GradeResult");
-            float num3 = Score.GetCheckeeScore(this._TableId, this._TableType, checkee);
-            PFResultSum.UpdateScore(this._TableId, this._TableType, checkee, num3);
-            ScoreMode mode2 = ScoreModeFactory.GetScoreMode(this._TableId);
-            string str2 = mode2.ToActualScore(num3);
-            SaveToTotalRst(this._TableId, this._TableType, checkee, str2);
+            float checkeeScore = Score.GetCheckeeScore(this._TableId, this._TableType, checkee);
+            PFResultSum.UpdateScore(this._TableId, this._TableType, checkee, checkeeScore);
+            ScoreMode tableScoreMode = ScoreModeFactory.GetScoreMode(this._TableId);
+            string totalScore = tableScoreMode.ToActualScore(checkeeScore);
+            SaveToTotalRst(this._TableId, this._TableType, checkee, totalScore);
         }
 
         public string PlanId

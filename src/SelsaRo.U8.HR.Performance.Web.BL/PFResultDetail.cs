@@ -95,8 +95,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             {
                 sql = string.Format("SELECT * FROM hr_v_pf_EvGrade WHERE fk_PK_hr_pf_PfTable={0} AND rDptChecked={1} ORDER BY fk_PK_hr_pf_Indexes", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
             }
-            DataTable dataTable = SqlDb.GetDataTable(sql);
-            return dataTable;
+            return SqlDb.GetDataTable(sql);
         }
     }
 }

@@ -320,13 +320,13 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         private void CheckSelfChecker()
         {
             string selfFilter = "rCheckRelation=" + SqlDb.QuotedStr("4");
-            DataRow[] r1 = IndexSet.Select( selfFilter, "", DataViewRowState.CurrentRows);
-            if ( r1.Length > 0)
+            DataRow[] selfRows = IndexSet.Select( selfFilter, "", DataViewRowState.CurrentRows);
+            if ( selfRows.Length > 0)
             {
-                string selfCheckerId = r1[0]["rCheckPerson"].ToString();
+                string selfCheckerId = selfRows[0]["rCheckPerson"].ToString();
                 selfFilter = string.Format( "rCheckRelation <> '4' AND rCheckPerson={0}", SqlDb.QuotedStr( selfCheckerId));
-                DataRow[] r2 = IndexSet.Select( selfFilter, "", DataViewRowState.CurrentRows);
-                if ( r2.Length > 0)
+                DataRow[] otherRelationRows = IndexSet.Select( selfFilter, "", DataViewRowState.CurrentRows);
+                if ( otherRelationRows.Length > 0)
                 {
                     Person pInfo = new Person( selfCheckerId);
                     throw new Exception( string.Format("自评人【{0}】不能出现在其他考评关系上!", pInfo.Name));

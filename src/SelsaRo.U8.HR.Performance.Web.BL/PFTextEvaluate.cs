@@ -83,8 +83,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             {
                 sql = string.Format("SELECT COUNT(*) FROM hr_pf_WordScore WHERE fk_PK_hr_pf_PfTable={0} AND cDepCode={1} AND rCheckPerson={2}", SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee), SqlDb.QuotedStr( checker));
             }
-            object obj = SqlDb.GetScalar( sql);
-            if (Convert.ToInt32( obj) > 0)
+            if (Convert.ToInt32( SqlDb.GetScalar( sql)) > 0)
             {
                 return true;
             }
@@ -110,8 +109,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             {
                 sql = string.Format("SELECT COUNT(*) FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND cDepCode={1} AND rCheckPerson={2}", SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee), SqlDb.QuotedStr( checker));
             }
-            object obj = SqlDb.GetScalar(sql);
-            if (Convert.ToInt32( obj) > 0)
+            if (Convert.ToInt32( SqlDb.GetScalar(sql)) > 0)
             {
                 return true;
             }

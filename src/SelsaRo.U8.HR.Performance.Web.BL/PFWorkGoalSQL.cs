@@ -361,8 +361,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			}
 			strExpr = "fk_PK_hr_pf_TableIndex=" + DataChecker.QuotedStr(index) + "and bAudit=0"; 
 			foundRows = clsPFWorkGoal.UIGridSet.Select(strExpr, "", DataViewRowState.CurrentRows);
-			float num = Convert.ToSingle(foundRows.Length);
-			float power = ((float)1 - count) / num;
+			float power = (1 - count) / foundRows.Length;
 			float powerTotal = count;
 			power = (float)System.Math.Round(power, 2, System.MidpointRounding.AwayFromZero);
 			DataRow drTemp;

@@ -34,7 +34,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         public PfPlan(string id)
         {
-            string sql = string.Format("SELECT * FROM hr_pf_Plan WHERE PK_hr_pf_Plan=" + SqlDb.QuotedStr(id), new object[0]);
+            string sql = "SELECT * FROM hr_pf_Plan WHERE PK_hr_pf_Plan=" + SqlDb.QuotedStr(id);
             SqlDataReader dataReader = SqlDb.GetDataReader(sql);
             if (dataReader.Read())
             {
