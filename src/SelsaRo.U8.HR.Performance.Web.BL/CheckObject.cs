@@ -158,7 +158,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			_TableType = tableType;
 			string strSql;
 			SqlDataReader dr;
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = "SELECT A.*, B.* FROM hr_pf_CheckObject A INNER JOIN hr_v_personInfo B ON A.rPerson = B.cPsn_Num WHERE A.fk_PK_hr_pf_PfTable="+SqlDb.QuotedStr(tableId)+" AND A.rPerson="+SqlDb.QuotedStr(objectId);
 				dr = SqlDb.GetDataReader(strSql);
@@ -226,13 +226,13 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		{
 			ArrayList alObject = new ArrayList();
 			string strSql;
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = "select * from hr_pf_CheckObject where fk_PK_hr_pf_PfTable="+SqlDb.QuotedStr(tableId);
 				DataTable dt = SqlDb.GetDataTable(strSql);
 				foreach (DataRow row in dt.Rows)
 				{
-					CheckObject p = new CheckObject(tableId,"1",row["rPerson"].ToString());
+					CheckObject p = new CheckObject(tableId,CheckType.PersonCheck,row["rPerson"].ToString());
 					alObject.Add(p);
 				}
 			}
@@ -242,7 +242,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 				DataTable dt = SqlDb.GetDataTable(strSql);
 				foreach (DataRow row in dt.Rows)
 				{					
-					CheckObject dpt = new CheckObject(tableId,"2",row["cDepCode"].ToString());
+					CheckObject dpt = new CheckObject(tableId,CheckType.DepartmentCheck,row["cDepCode"].ToString());
 					alObject.Add(dpt);
 				}
 			}
@@ -287,7 +287,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             ArrayList alCheckee = new ArrayList();
             string strSql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 strSql = string.Format("SELECT DISTINCT rPersonChecked FROM hr_pf_EVGrade WHERE fk_PK_hr_pf_PfTable={0} AND rCheckRelation='4' AND rCheckPerson={1}",
                     SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user));
@@ -303,15 +303,15 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             {
                 string psnOrDept;
                 CheckObject checkObject;
-                if (tableType == "1") //被考评人
+                if (tableType == CheckType.PersonCheck) //被考评人
                 {
                     psnOrDept = row["rPersonChecked"].ToString();
-                    checkObject = new CheckObject(tableId, "1", psnOrDept);
+                    checkObject = new CheckObject(tableId, CheckType.PersonCheck, psnOrDept);
                 }
                 else //部门
                 {
                     psnOrDept = row["cDepCode"].ToString();
-                    checkObject = new CheckObject(tableId, "2", psnOrDept);
+                    checkObject = new CheckObject(tableId, CheckType.DepartmentCheck, psnOrDept);
                 }
                 if (checkObject.bReleaseState)
                 {
@@ -328,7 +328,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			ArrayList alCheckee = new ArrayList();
 
 			string strSql;
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = string.Format("SELECT DISTINCT rPersonChecked FROM hr_pf_EVGrade WHERE fk_PK_hr_pf_PfTable={0} AND rCheckRelation<>'4' AND rCheckPerson={1}",
 					SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user));
@@ -344,15 +344,15 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			{
 				string psnOrDept;
 				CheckObject checkObject;
-				if (tableType == "1") //被考评人
+				if (tableType == CheckType.PersonCheck) //被考评人
 				{
 					psnOrDept = row["rPersonChecked"].ToString();
-					checkObject = new CheckObject(tableId,"1",psnOrDept);
+					checkObject = new CheckObject(tableId,CheckType.PersonCheck,psnOrDept);
 				}
 				else //部门
 				{
 					psnOrDept = row["cDepCode"].ToString();
-					checkObject = new CheckObject(tableId,"2",psnOrDept);
+					checkObject = new CheckObject(tableId,CheckType.DepartmentCheck,psnOrDept);
 				}
 				if (checkObject.bReleaseState)
 				{
@@ -398,7 +398,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public static void SetReleaseState(string tableId,string tableType,string checkee,int state)
 		{
 			string strSql;
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = string.Format("UPDATE hr_pf_CheckObject SET bReleaseState ={0} WHERE fk_PK_hr_pf_PfTable={1} AND rPerson={2}",
 					state,
@@ -420,7 +420,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public static void SetAuditState(string tableId,string tableType,string checkee,int state)
 		{
 			string strSql;
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = string.Format("UPDATE hr_pf_CheckObject SET bAuditState ={0} WHERE fk_PK_hr_pf_PfTable={1} AND rPerson={2}",
 					state,
@@ -443,7 +443,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		{
 			string strSql;
 
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = string.Format("UPDATE hr_pf_CheckObject SET nObjectState ={0} WHERE fk_PK_hr_pf_PfTable={1} AND rPerson={2}",
 					state, SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
@@ -462,7 +462,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		{
 			int state = 0;
 			string strSql, strSql2;
-			if (_TableType == "1")
+			if (_TableType == CheckType.PersonCheck)
 			{
 				strSql = string.Format("UPDATE hr_pf_EVGrade SET bSubmitState={0} WHERE fk_PK_hr_pf_PfTable={1} AND rPersonChecked={2}",
 					state, SqlDb.QuotedStr(_TableId), SqlDb.QuotedStr(ObjectCode));

@@ -20,7 +20,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			SqlDataReader dr = SqlDb.GetDataReader(strSql);
 			while(dr.Read())
 			{
-				CheckObject self = new CheckObject(tableId,"2",dr["cDepCode"].ToString());
+				CheckObject self = new CheckObject(tableId,CheckType.DepartmentCheck,dr["cDepCode"].ToString());
 				alSelf.Add(self);
 			}
 			dr.Close();
@@ -53,7 +53,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 			ArrayList alChecker = new ArrayList();
 
 			string strSql;
-			if (tableType == "1")
+			if (tableType == CheckType.PersonCheck)
 			{
 				strSql = string.Format("SELECT DISTINCT rCheckPerson from hr_pf_EVGrade where fk_PK_hr_pf_PfTable={0} and rPersonChecked={1}",
 					SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(checkee));

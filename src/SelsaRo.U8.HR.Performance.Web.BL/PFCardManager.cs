@@ -187,7 +187,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 objSession.Open();
                 string strSql="";
                 
-                if (tableType=="1")
+                if (tableType==CheckType.PersonCheck)
                 {
                     strSql=string.Format("select a.{0} ,b.cPsn_name from {1} as a,hr_hi_person as b where a.cPsn_num=b.cPsn_num and a.cPsn_num = {2}",
                                             key,driveTable,DataChecker.QuotedStr(user));
@@ -232,7 +232,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 objSession.Open();
                 string strSql="";
                 
-                if (tableType=="1")
+                if (tableType==CheckType.PersonCheck)
                 {
                     strSql=string.Format("select a.{0} ,b.cPsn_name from {1} as a,hr_hi_person as b where a.cPsn_num=b.cPsn_num and a.cPsn_num in ({2})",
                                             key,driveTable,cardDataList.ToStringForSql());
@@ -269,7 +269,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 objSession.Open();
                 string strSql = "";
 
-                if (tableType == "1")
+                if (tableType == CheckType.PersonCheck)
                 {
                     strSql = string.Format("select a.{0} ,b.cPsn_name from {1} as a,hr_hi_person as b where a.cPsn_num=b.cPsn_num and a.cPsn_num in ({2})",
                                             key, driveTable, cardDataListSQLString);

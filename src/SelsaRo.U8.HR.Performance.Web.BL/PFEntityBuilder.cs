@@ -20,7 +20,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             // 得到考评量表的明细表
 
             String sql;
-            if (tableType == "1") // 对个人进行考评
+            if (tableType == CheckType.PersonCheck) // 对个人进行考评
             {
                 sql = String.Format("SELECT C.cPsn_Name, D.vsimplename, B.nStandardPower, B.nTopStardardPower, B.TopIndexName,B.vStandardName, B.rTopStandard, A.*, B.vGradeStd, B.vGradeModeName, B.vStandardDef, B.TopIndexDef " +
                     "FROM dbo.hr_pf_TableDetail A " +
@@ -56,7 +56,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     {
                         DataRow row = table.NewRow();
                         row["PK_hr_pf_TableDetail"] = System.Guid.NewGuid().ToString();
-                        if (tableType == "1") // 对个人进行考评
+                        if (tableType == CheckType.PersonCheck) // 对个人进行考评
                         {
                             row["rPersonChecked"] = checkee;
                         }
@@ -117,7 +117,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             String sql;
             if (checker == user || flag == 1) // 如果是自评 或者是进行评价的管理员工
             {
-                if (tableType == "1") // 对个人进行考评
+                if (tableType == CheckType.PersonCheck) // 对个人进行考评
                 {
                     sql = String.Format("SELECT * FROM hr_v_pf_EvGrade WHERE fk_PK_hr_pf_PfTable={0} AND rPersonChecked={1} AND rCheckPerson={2}",
                         SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee), SqlDb.QuotedStr(checker));
@@ -140,7 +140,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     idList = set[checker].ToStringForSql(); 
                 }
 
-                if (tableType == "1") // 对个人进行考评
+                if (tableType == CheckType.PersonCheck) // 对个人进行考评
                 {
                     sql = String.Format("SELECT * FROM hr_v_pf_EvGrade WHERE fk_PK_hr_pf_PfTable={0} AND rPersonChecked={1} AND rCheckPerson={2} AND fk_PK_hr_pf_Indexes IN ({3})",
                         SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee), SqlDb.QuotedStr(checker), idList);
@@ -162,7 +162,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             entity.IndexSet.PrimaryKey = keys;
 
             // 获得文字评价
-            if (tableType == "1") // 对个人进行考评
+            if (tableType == CheckType.PersonCheck) // 对个人进行考评
             {
                 sql = String.Format("SELECT * FROM hr_pf_WordScore WHERE fk_PK_hr_pf_PfTable={0} AND cPsn_Num={1} AND rCheckPerson={2}", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee), SqlDb.QuotedStr(checker));
             }
@@ -217,7 +217,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             cmdText = list.ToStringForSql();
 
             string sql;
-            if (tableType == "1") // 对个人进行考评
+            if (tableType == CheckType.PersonCheck) // 对个人进行考评
             {
                 sql = String.Format("SELECT * FROM hr_v_pf_PsnResult WHERE fk_PK_hr_pf_PfTable={0} AND cPsn_Num IN ({1})", SqlDb.QuotedStr(tableId), cmdText);
             }

@@ -64,7 +64,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             }
             if (this._bIsDepFeedBack)
             {
-                CheckObject department = new CheckObject(this._fk_PK_hr_pf_PfTable, "2", this._cDepCode);
+                CheckObject department = new CheckObject(this._fk_PK_hr_pf_PfTable, CheckType.DepartmentCheck, this._cDepCode);
                 if (!department.bAuditState)
                 {
                     throw new Exception(string.Format("部门【{0}】的考评结果还没有审核，不能填写反馈!", department.ObjectName));
@@ -78,7 +78,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
         public static void CanFeedBack(string tableId, string tableType, string user)
         {
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 if (!User.IsACheckee(tableId, user))
                 {
@@ -93,7 +93,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             {
                 throw new Exception("计划已经封存,不能提交反馈意见!");
             }
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 CheckObject checkObject = new CheckObject(tableId, tableType, user);
                 if (!checkObject.bAuditState)
@@ -118,7 +118,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 }
             }
             DataTable myFeedBackList = GetMyFeedBackList(tableId, tableType, user);
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 if (myFeedBackList.Rows.Count > 0)
                 {
@@ -157,7 +157,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static DataTable GetMyFeedBackList(string tableId, string tableType, string user)
         {
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("SELECT hr_v_personInfo.*, hr_pf_FeedBack.* FROM hr_pf_FeedBack LEFT OUTER JOIN hr_v_personInfo ON hr_pf_FeedBack.rFeedBackPsn = hr_v_personInfo.cPsn_Num WHERE fk_PK_hr_pf_PfTable={0} AND rFeedBackPsn={1}", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user));
             }
@@ -174,7 +174,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             User currentUser = new User(tableId, tableType, user);
             foreach (CheckObject checkee in currentUser.GetCheckeesManaged())
             {
-                if (tableType == "1")
+                if (tableType == CheckType.PersonCheck)
                 {
                     feedBackPsns = feedBackPsns + SqlDb.QuotedStr(checkee.ObjectCode) + ",";
                 }
@@ -192,7 +192,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 feedBackPsns = "''";
             }
             string sql = "";
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("SELECT hr_v_personInfo.*, hr_pf_FeedBack.* FROM hr_pf_FeedBack LEFT OUTER JOIN hr_v_personInfo ON hr_pf_FeedBack.rFeedBackPsn = hr_v_personInfo.cPsn_Num WHERE fk_PK_hr_pf_PfTable={0} AND rFeedBackPsn<>{1} AND bSubmitState=1 AND rFeedBackPsn IN ({2})", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(user), feedBackPsns);
             }

@@ -18,7 +18,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 	
 		public object GetCheckee(string tableType, string user)
 		{
-			if(tableType == "1")
+			if(tableType == CheckType.PersonCheck)
 				return new Person(user, UserSession);
 			else
 				return new Department(user, UserSession);

@@ -34,7 +34,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		{
 			//人员面谈记被面谈人，部门面谈记被面谈部门
 			string strVisited;
-			if(objPFInterview.TableTypeCode.ToString() == "1")
+			if(objPFInterview.TableTypeCode.ToString() == CheckType.PersonCheck)
 				strVisited = "cPsn_Num=" + SqlDb.QuotedStr(objPFInterview.VisitedPerson.Code);
 			else
 				strVisited = "cDepCode=" + SqlDb.QuotedStr(objPFInterview.VisitedObject.Code);
@@ -60,7 +60,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public static DataTable GetMyPFInterviewList(string strTablePK,string strTableType, string strUser)
 		{
 			string strSQL ;
-			if(strTableType == "1")
+			if(strTableType == CheckType.PersonCheck)
 				strSQL = string.Format(@"select hr_v_personInfo.*, hr_pf_Interview.* from hr_pf_Interview left join hr_v_personInfo on hr_pf_Interview.rVisitor = hr_v_personInfo.cPsn_Num where fk_PK_hr_pf_PfTable={0} and rVisitor={1}",SqlDb.QuotedStr(strTablePK),SqlDb.QuotedStr(strUser)) ;
 			else
 				strSQL = string.Format(@"select Department.*, hr_pf_Interview.*, CONVERT(varchar(10), Department.dDepBeginDate, 20) AS DptBeginDate FROM hr_pf_Interview LEFT OUTER JOIN Department ON hr_pf_Interview.cDepCode = Department.cDepCode WHERE fk_PK_hr_pf_PfTable={0} AND rVisitor={1}",SqlDb.QuotedStr(strTablePK),SqlDb.QuotedStr(strUser)) ;
@@ -71,7 +71,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public DataTable GetOtherPFInterviewList(string strTablePK,string strTableType, string strUser)
 		{
 			string strSQL ;
-			if(strTableType == "1")
+			if(strTableType == CheckType.PersonCheck)
 				strSQL = string.Format(@"select hr_v_personInfo.*, hr_pf_Interview.* from hr_pf_Interview left join hr_v_personInfo on hr_pf_Interview.rVisitor = hr_v_personInfo.cPsn_Num where fk_PK_hr_pf_PfTable={0} and hr_pf_Interview.cPsn_Num={1}",SqlDb.QuotedStr(strTablePK),SqlDb.QuotedStr(strUser)) ;
 			else
 			{

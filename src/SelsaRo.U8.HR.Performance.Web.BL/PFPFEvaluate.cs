@@ -53,12 +53,12 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         // 获得考评对象对象的信息
         public Person PersonInfo
         {
-            get { if (_TableType == "1") return new Person(_CheckeeId); else return null; }
+            get { if (_TableType == CheckType.PersonCheck) return new Person(_CheckeeId); else return null; }
         }
 
         public Department DptInfo
         {
-            get { if (_TableType == "2") return new Department(_CheckeeId); else return null; }
+            get { if (_TableType == CheckType.DepartmentCheck) return new Department(_CheckeeId); else return null; }
         }
 
         // 获得考评者的信息
@@ -148,7 +148,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string cmdText;
 
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 cmdText = string.Format(@"SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND rPersonChecked={1} AND rCheckPerson={2} AND rCheckRelation='4'", 
                    SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee), SqlDb.QuotedStr(checker));
@@ -211,7 +211,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string sql1, sql2;
 
-            if (_TableType == "1") // 对个人进行考评
+            if (_TableType == CheckType.PersonCheck) // 对个人进行考评
             {
                 sql1 = String.Format("UPDATE hr_pf_EVGrade SET bSubmitState={0} WHERE fk_PK_hr_pf_PfTable={1} AND rPersonChecked={2} AND rCheckPerson={3}", status, SqlDb.QuotedStr(_TableId), SqlDb.QuotedStr(_CheckeeId), SqlDb.QuotedStr(CheckerId));
                 sql2 = String.Format("UPDATE hr_pf_WordScore SET bSubmitState={0} WHERE fk_PK_hr_pf_PfTable={1} AND cPsn_Num={2} AND rCheckPerson={3}", status, SqlDb.QuotedStr(_TableId), SqlDb.QuotedStr(_CheckeeId), SqlDb.QuotedStr(CheckerId));
@@ -240,7 +240,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         private void SaveTextEvaluate()
         {
             string sql;
-            if (_TableType == "1") // 对个人进行考评
+            if (_TableType == CheckType.PersonCheck) // 对个人进行考评
             {
                 sql = String.Format("UPDATE hr_pf_WordScore SET nCalScore={0}, vEvaluate={1} WHERE fk_PK_hr_pf_PfTable={2} AND cPsn_Num={3} AND rCheckPerson={4}", _Score, SqlDb.QuotedStr(_Text), SqlDb.QuotedStr(_TableId), SqlDb.QuotedStr(_CheckeeId), SqlDb.QuotedStr(CheckerId));
             }

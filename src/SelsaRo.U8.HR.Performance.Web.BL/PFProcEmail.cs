@@ -62,7 +62,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL {
                         return arr;
                     }
                 }
-                if(tableType == "1")
+                if(tableType == CheckType.PersonCheck)
                     strSql = string.Format("select distinct a.rPerson,b.cPsn_name from hr_pf_checkobject as a,hr_hi_person as b where a.pk_hr_pf_checkobject in ({0}) and a.rPerson=b.cPsn_num order by b.cPsn_name", checkees.ToStringForSql());
                 else
                     strSql = string.Format("select distinct a.rDptCheckPsn,b.cPsn_name from hr_pf_checkobject as a,hr_hi_person as b where a.pk_hr_pf_checkobject in ({0}) and a.rDptCheckPsn=b.cPsn_num order by b.cPsn_name", checkees.ToStringForSql());
@@ -70,7 +70,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL {
                 string id;
                 Person person;
                 foreach(DataRow dr in dt.Rows) {
-                    if(tableType == "1") {
+                    if(tableType == CheckType.PersonCheck) {
                         id = dr["rPerson"].ToString();
                     }
                     else {

@@ -207,7 +207,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// <returns></returns>
         public object GetCheckee(string tableType, string user)
         {
-            if(tableType == "1") {
+            if(tableType == CheckType.PersonCheck) {
                 return new Person(user, this.UserSession);
             }
             else {

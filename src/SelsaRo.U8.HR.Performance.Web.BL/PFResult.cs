@@ -25,7 +25,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 throw new Exception("考评对象【" + checkObject.ObjectName + "】的考评结果已审核，不能进行修改!");
             }
             string filterExpression = "";
-            if (this._TableType == "1")
+            if (this._TableType == CheckType.PersonCheck)
             {
                 filterExpression = "cPsn_Num =" + SqlDb.QuotedStr(checkee);
             }
@@ -58,7 +58,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             }
             dataReader.Close();
             if (tableCode == "") return;  //指标没有对应的总结果表列
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("UPDATE {0} SET {1} = {2} WHERE fk_PK_hr_pf_PfTable={3} AND cPsn_Num={4}", tableCode, itemCode, SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
             }
@@ -72,7 +72,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         private static void SaveToTotalRst(string tableId, string tableType, string checkee, string score)
         {
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("UPDATE hr_pf_TotalResult0001 SET vGatherGrade={0} WHERE fk_PK_hr_pf_PfTable={1} AND cPsn_Num={2}", SqlDb.QuotedStr(score), SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
             }
@@ -87,7 +87,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             Score.CanSum(this._TableId, this._TableType, checkee);
             string filterExpression = "";
-            if (this._TableType == "1")
+            if (this._TableType == CheckType.PersonCheck)
             {
                 filterExpression = "cPsn_Num =" + SqlDb.QuotedStr(checkee);
             }

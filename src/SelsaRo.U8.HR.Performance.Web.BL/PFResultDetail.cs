@@ -87,7 +87,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static DataTable GetResultDetail(string tableId, string tableType, string checkee)
         {
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("SELECT * FROM hr_v_pf_EvGrade WHERE fk_PK_hr_pf_PfTable={0} AND rPersonChecked={1} ORDER BY fk_PK_hr_pf_Indexes", SqlDb.QuotedStr(tableId), SqlDb.QuotedStr(checkee));
             }

@@ -19,8 +19,8 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             string strSql = "";
             PfTable table = new PfTable(strTableId, us);
-            if(table.TableType == "1") {
-                if(strTableType == "1") {
+            if(table.TableType == CheckType.PersonCheck) {
+                if(strTableType == CheckType.PersonCheck) {
                     strSql = "select pinfo.cpsn_name,pinfo.cdepname,pinfo.vjobname,gg.*,case gg.bAuditState when 1 then '是' else '否' end as vAuditState" + strFields
                         + " from hr_pf_GatherGrade gg,hr_v_personInfo pinfo" + strFrom
                         + " where gg.fk_PK_hr_pf_PfTable='" + EscapeSql(strTableId) + "' and gg.cpsn_num in(" + strCheckeeId + ") and gg.cpsn_num=pinfo.cpsn_num" + strWhere;
@@ -30,7 +30,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                         + " where gg.fk_PK_hr_pf_PfTable='" + EscapeSql(strTableId) + "' and gg.cdepcode in(" + strCheckeeId + ") and gg.cDepCode=dt.cDepCode" + strWhere;
                 }
             } else {
-                if(strTableType == "1") {
+                if(strTableType == CheckType.PersonCheck) {
                     strSql = "select pinfo.cpsn_name,pinfo.cdepname,pinfo.vjobname,gg.*,case gg.bAuditState when 1 then '是' else '否' end as vAuditState from hr_pf_GatherGrade gg,hr_v_personInfo pinfo"
                         + strFrom + " where gg.fk_PK_hr_pf_PfTable='" + EscapeSql(strTableId) + "' and gg.cpsn_num in(" + strCheckeeId + ") and gg.cpsn_num=pinfo.cpsn_num";
                 } else {
@@ -47,7 +47,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string GetIndexDetail(string strTableId, string strTableType, string strCheckeeId,string strIndexId)
         {
             string strSql="";
-            if(strTableType == "1") {
+            if(strTableType == CheckType.PersonCheck) {
                 strSql = string.Format("select nCheckRelationPower,nCheckPersonPower,nStandardValue from hr_pf_TableDetail where fk_PK_hr_pf_PfTable={0} and fk_PK_hr_pf_Indexes={2} and rPersonChecked={1} order by rCheckRelation",
                     DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(strIndexId));
             } else {
@@ -92,7 +92,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             } else {
                 auditState = "0";
             }
-            if(strTableType == "1") {
+            if(strTableType == CheckType.PersonCheck) {
                 strSql = string.Format("update hr_pf_GatherGrade set bAuditState=" + auditState + " where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
             } else {
                 strSql = string.Format("update hr_pf_GatherGrade set bAuditState=" + auditState + " where fk_PK_hr_pf_PfTable={0} and cDepCode={1}", DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId));
@@ -115,7 +115,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string UpdateGradeResult(string strTableId, string strTableType, string strCheckeeId, string strIndexPK,string vGradeResult,float nGradeResult)
         {
             string strSql;
-            if(strTableType == "1") {
+            if(strTableType == CheckType.PersonCheck) {
                 strSql = string.Format("update hr_pf_GradeResult set vGradeResult={3},nGradeResult=" + nGradeResult + " where fk_PK_hr_pf_PfTable={0} and fk_PK_hr_pf_Indexes={1} and cPsn_Num={2}",
                     DataChecker.QuotedStr(strTableId),DataChecker.QuotedStr(strIndexPK), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGradeResult));
             } else {
@@ -131,7 +131,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string UpdateTotalResultXXXX(string strTableId, string strTableType, string strCheckeeId, string TotalResultTableCode, string TotalResultItemCode, string strValue)
         {
             string strSql;
-            if(strTableType == "1") {
+            if(strTableType == CheckType.PersonCheck) {
                 strSql = "update " + TotalResultTableCode + " set " + TotalResultItemCode + "={2} where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}";
                 strSql = string.Format(strSql, DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(strValue));
             } else {
@@ -147,7 +147,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string UpdateGatherToResultXXXX(string strTableId, string strTableType, string strCheckeeId, string vGatherGrade)
         {
             string strSql;
-            if(strTableType == "1") {
+            if(strTableType == CheckType.PersonCheck) {
                 strSql = string.Format("update hr_pf_TotalResult0001 set vGatherGrade={2} where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
             } else {
                 strSql = string.Format("update hr_pf_TotalResult0001 set vGatherGrade={2} where fk_PK_hr_pf_PfTable={0} and cDepCode={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
@@ -161,7 +161,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string UpdateGatherToGatherGrade(string strTableId, string strTableType, string strCheckeeId, string vGatherGrade, float nGatherGrade)
         {
             string strSql;
-            if(strTableType == "1") {
+            if(strTableType == CheckType.PersonCheck) {
                 strSql = string.Format("update hr_pf_GatherGrade set vGatherGrade={2},nGatherGrade=" + nGatherGrade + " where fk_PK_hr_pf_PfTable={0} and cPsn_Num={1}",DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));
             } else {
                 strSql = string.Format("update hr_pf_GatherGrade set vGatherGrade={2},nGatherGrade=" + nGatherGrade + " where fk_PK_hr_pf_PfTable={0} and cDepCode={1}", DataChecker.QuotedStr(strTableId), DataChecker.QuotedStr(strCheckeeId), DataChecker.QuotedStr(vGatherGrade));

@@ -29,7 +29,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public PFResultSum( string tableCode, string tableType)
         {
             string sql;
-            if ( tableType == "1")
+            if ( tableType == CheckType.PersonCheck)
             {
                 sql = "SELECT A.*, hr_v_personInfo.cPsn_Name, hr_v_personInfo.vjobname, hr_v_personInfo.cDepName FROM hr_pf_GatherGrade A LEFT OUTER JOIN hr_v_personInfo ON A.cPsn_Num = hr_v_personInfo.cPsn_Num WHERE fk_PK_hr_pf_PfTable=" + SqlDb.QuotedStr( tableCode);
             }
@@ -83,7 +83,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         public static string GetSore( string tableId, string tableType, string checkee)
         {
             string sql;
-            if ( tableType == "1")
+            if ( tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("SELECT * FROM hr_pf_GatherGrade WHERE fk_PK_hr_pf_PfTable={0} AND cPsn_Num={1}", SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee));
             }
@@ -126,7 +126,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             ScoreMode scMode = ScoreModeFactory.GetScoreMode( tableId);
             string vGatherGrade = scMode.ToActualScore( percentScore);
             string sql;
-            if ( tableType == "1")
+            if ( tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("UPDATE hr_pf_GatherGrade SET nGatherGrade={0}, vGatherGrade={1} WHERE fk_PK_hr_pf_PfTable={2} AND cPsn_Num={3}", percentScore, SqlDb.QuotedStr( vGatherGrade), SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee));
             }
@@ -149,7 +149,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             ScoreRank scRank = ScoreRankFactory.GetScoreRank( tableId, score);
             float nGatherGrade = scRank.ToPercentScore();
             string sql;
-            if ( tableType == "1")
+            if ( tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("UPDATE hr_pf_GatherGrade SET nGatherGrade={0}, vGatherGrade={1} WHERE fk_PK_hr_pf_PfTable={2} AND cPsn_Num={3}", nGatherGrade, SqlDb.QuotedStr( score), SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee));
             }

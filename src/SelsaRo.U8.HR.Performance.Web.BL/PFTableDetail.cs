@@ -109,7 +109,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             get
             {
-                if (this._TableType == "1")
+                if (this._TableType == CheckType.PersonCheck)
                 {
                     return new Person( this._CheckeeId);
                 }
@@ -124,7 +124,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         {
             get
             {
-                if ( this._TableType == "2")
+                if ( this._TableType == CheckType.DepartmentCheck)
                 {
                     return new Department( this._CheckeeId);
                 }
@@ -294,9 +294,9 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// <param name="dr">量表指标的一行</param>
         private void CheckSelfChecker(DataRow dr)
         {
-            if (dr["rCheckRelation"].ToString() == "4")
+            if (dr["rCheckRelation"].ToString() == RelationType.Self)
             {
-                if (this._TableType == "1")
+                if (this._TableType == CheckType.PersonCheck)
                 {
                     if (dr["rPersonChecked"].ToString() != dr["rCheckPerson"].ToString())
                     {
@@ -319,7 +319,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         /// </summary>
         private void CheckSelfChecker()
         {
-            string selfFilter = "rCheckRelation=" + SqlDb.QuotedStr("4");
+            string selfFilter = "rCheckRelation=" + SqlDb.QuotedStr(RelationType.Self);
             DataRow[] selfRows = IndexSet.Select( selfFilter, "", DataViewRowState.CurrentRows);
             if ( selfRows.Length > 0)
             {
@@ -500,7 +500,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         private void SynPFEvaluate()
         {
             string sqlFilter;
-            if (this._TableType == "1")
+            if (this._TableType == CheckType.PersonCheck)
             {
                 sqlFilter = string.Format("SELECT * FROM hr_pf_EVGrade WHERE fk_PK_hr_pf_PfTable={0} AND rPersonChecked={1}", SqlDb.QuotedStr( this._TableId), SqlDb.QuotedStr( this._CheckeeId));
             }
@@ -517,7 +517,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     drNew["PK_hr_pf_EVGrade"] = System.Guid.NewGuid();
                     drNew["fk_PK_hr_pf_PfTable"] = dr["fk_PK_hr_pf_PfTable"];
                     drNew["fk_PK_hr_pf_Indexes"] = dr["fk_PK_hr_pf_Indexes"];
-                    if (this._TableType == "1")
+                    if (this._TableType == CheckType.PersonCheck)
                     {
                         drNew["rPersonChecked"] = dr["rPersonChecked"];
                     }
@@ -536,7 +536,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                         SqlDb.QuotedStr( dr["fk_PK_hr_pf_Indexes", DataRowVersion.Original].ToString());
                     filter += " AND fk_PK_hr_pf_PfTable=" +
                         SqlDb.QuotedStr( dr["fk_PK_hr_pf_PfTable", DataRowVersion.Original].ToString());
-                    if (this._TableType == "1")
+                    if (this._TableType == CheckType.PersonCheck)
                     {
                         filter += " AND rPersonChecked=" +
                             SqlDb.QuotedStr( dr["rPersonChecked", DataRowVersion.Original].ToString());

@@ -27,7 +27,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             PfTable tbInfo = new PfTable(tableId);
             string planId = tbInfo.fk_PK_hr_pf_Plan;
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("INSERT INTO hr_pf_WordScore (PK_hr_pf_WordScore, fk_PK_hr_pf_Plan, fk_PK_hr_pf_PfTable, cPsn_Num, rCheckPerson, bSubmitState)VALUES({0}, {1}, {2}, {3}, {4}, {5})", SqlDb.QuotedStr( strGuid), SqlDb.QuotedStr((planId)), SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee), SqlDb.QuotedStr( checker), 0);
             }
@@ -53,7 +53,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 return;
             }
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("DELETE FROM hr_pf_WordScore WHERE fk_PK_hr_pf_PfTable={0} AND cPsn_Num={1} AND rCheckPerson={2}", SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee), SqlDb.QuotedStr( checker));
             }
@@ -75,7 +75,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         private static bool IsExist(string tableId, string tableType, string checkee, string checker)
         {
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("SELECT COUNT(*) FROM hr_pf_WordScore WHERE fk_PK_hr_pf_PfTable={0} AND cPsn_Num={1} AND rCheckPerson={2}", SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee), SqlDb.QuotedStr( checker));
             }
@@ -101,7 +101,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         private static bool IsExistInTable(string tableId, string tableType, string checkee, string checker)
         {
             string sql;
-            if (tableType == "1")
+            if (tableType == CheckType.PersonCheck)
             {
                 sql = string.Format("SELECT COUNT(*) FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND rPersonChecked={1} AND rCheckPerson={2}", SqlDb.QuotedStr( tableId), SqlDb.QuotedStr( checkee), SqlDb.QuotedStr( checker));
             }

@@ -26,7 +26,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             string SqlText;
             if(!bSeal)//考核计划处于启用或启算封存状态时，用户上一年度修改的目标不在新的年度中出现
             {
-                if (strTableType == "1")  //PF_Table:按人考核
+                if (strTableType == CheckType.PersonCheck)  //PF_Table:按人考核
                 {
                     SqlText = string.Format("select wg.pk_hr_pf_workgoal from hr_pf_WorkGoal wg,hr_v_pf_TIndex2 vti,hr_pf_TableIndex ti,hr_pf_checkobject co where vti.fk_PK_hr_pf_PfTable={0} and vti.rstandard=wg.fk_PK_hr_pf_TableIndex  and vti.rstandard=ti.rstandard and ti.bdetail=1 and wg.fk_PK_hr_pf_CheckObject=co.pk_hr_pf_checkobject  and co.fk_PK_hr_pf_PfTable={0} and rperson={1} and wg.vGoalCode is not null", SqlDb.QuotedStr(strTableId), SqlDb.QuotedStr(strUser));
                 }
@@ -37,7 +37,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             }
             else
             {
-                if (strTableType == "1")  //PF_Table:按人考核
+                if (strTableType == CheckType.PersonCheck)  //PF_Table:按人考核
                 {
                     SqlText = string.Format("select wg.pk_hr_pf_workgoal from hr_pf_WorkGoal wg,hr_v_pf_TIndex2 vti,hr_pf_TableIndex ti,hr_pf_checkobject co where vti.fk_PK_hr_pf_PfTable={0} and vti.rstandard=wg.fk_PK_hr_pf_TableIndex  and vti.rstandard=ti.rstandard and ti.bdetail=1 and wg.fk_PK_hr_pf_CheckObject=co.pk_hr_pf_checkobject  and co.fk_PK_hr_pf_PfTable={0} and rperson={1} and wg.vGoalCode is not null", SqlDb.QuotedStr(strTableId), SqlDb.QuotedStr(strUser));
                 }
@@ -62,7 +62,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             string SelectSql;
             if(!bSeal)//计划未处理封存
             {
-                if (strTableType == "1")  //PF_Table:按人考核
+                if (strTableType == CheckType.PersonCheck)  //PF_Table:按人考核
                 {
                     SelectSql = string.Format("select * from (select vti.topindexname,vti.rtopstandard,vti.vstandardname,vti.rstandard,wg.*,case wg.bAudit when 1 then '是' else '否' end as vAuditState from hr_v_pf_TIndex2 vti inner join hr_pf_WorkGoal wg on vti.rStandard= wg.fk_PK_hr_pf_TableIndex left join hr_ct407 c on vti.rIndexType = c.ccodeid  where vti.fk_PK_hr_pf_PfTable={0} and c.ccodeid='1')as ss inner join hr_pf_CheckObject co on ss.fk_PK_hr_pf_CheckObject=co.pk_hr_pf_CheckObject where co.rperson={1}and co.fk_pk_hr_pf_pfTable={0} order by ss.rtopstandard,ss.rstandard,ss.vGoalCode", SqlDb.QuotedStr(strTableId), SqlDb.QuotedStr(strUser));
 
@@ -77,7 +77,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 /*启用过的计划处于封存状态时，只显示当前年度的工作目标，
                 * 以免计划启算后在系数设置里面显示出上一年度的目标
                 * */
-                if (strTableType == "1")  //PF_Table:按人考核
+                if (strTableType == CheckType.PersonCheck)  //PF_Table:按人考核
                 {
                     SelectSql = string.Format("select * from (select vti.topindexname,vti.rtopstandard,vti.vstandardname,vti.rstandard,wg.*,case wg.bAudit when 1 then '是' else '否' end as vAuditState from hr_v_pf_TIndex2 vti inner join hr_pf_WorkGoal wg on vti.rStandard= wg.fk_PK_hr_pf_TableIndex left join hr_ct407 c on vti.rIndexType = c.ccodeid  where vti.fk_PK_hr_pf_PfTable={0} and c.ccodeid='1')as ss inner join hr_pf_CheckObject co on ss.fk_PK_hr_pf_CheckObject=co.pk_hr_pf_CheckObject where co.rperson={1}and co.fk_pk_hr_pf_pfTable={0} and ss.vGoalCode is not null order by ss.rtopstandard,ss.rstandard,ss.vGoalCode", SqlDb.QuotedStr(strTableId), SqlDb.QuotedStr(strUser));
                 }
@@ -99,7 +99,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 		public static string init(string strTableId,string strTableType, string strUser)
 		{
 			string strSql = "";
-			if (strTableType == "1")  //PF_Table:按人考核
+			if (strTableType == CheckType.PersonCheck)  //PF_Table:按人考核
 			{
 				strSql = string.Format(
 					"declare @index as uniqueidentifier;" + 
@@ -385,7 +385,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
 		public object GetCheckee(string tableType,string user)
 		{
-			if (tableType == "1")  //PF_Table:按人考核
+			if (tableType == CheckType.PersonCheck)  //PF_Table:按人考核
 			{
 				return new Person(user,base.UserSession);
 			}

@@ -61,7 +61,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
                 Save(content);
                 string strSQL;
-                if (_tableType == "1")
+                if (_tableType == CheckType.PersonCheck)
                 {
                     strSQL = string.Format("Update hr_pf_checkobject set bSubmitReport=1 where rPerson={1} and fk_PK_hr_pf_PfTable={0}",
                 DataChecker.QuotedStr(_tableId),
@@ -102,7 +102,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 db.Open();
 
                 string strSQL;
-                if (_tableType == "1")
+                if (_tableType == CheckType.PersonCheck)
                 {
                     strSQL = string.Format("Update hr_pf_checkobject set vWorkReport={2} where rPerson={1} and fk_PK_hr_pf_PfTable={0}",
                     DataChecker.QuotedStr(_tableId),
@@ -143,7 +143,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 db.Open();
 
                 string strSQL;
-                if (_tableType == "1")
+                if (_tableType == CheckType.PersonCheck)
                 {
                     strSQL = string.Format("select * from hr_pf_CheckObject where rperson={0} and fk_PK_hr_pf_PfTable={1}",
                     DataChecker.QuotedStr(_checkee),
@@ -195,7 +195,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 db.Open();
 
                 string strSQL;
-                if (_tableType == "1")
+                if (_tableType == CheckType.PersonCheck)
                 {
                     strSQL = string.Format("select * from hr_pf_CheckObject where rperson={0} and fk_PK_hr_pf_PfTable={1}",
                     DataChecker.QuotedStr(_checkee),
@@ -248,7 +248,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 db.Open();
 
                 string strSQL;
-                if (_tableType == "1")
+                if (_tableType == CheckType.PersonCheck)
                 {
                     strSQL = string.Format("select * from hr_pf_CheckObject where rperson={0} and fk_PK_hr_pf_PfTable={1}",
                     DataChecker.QuotedStr(_checkee),

@@ -26,23 +26,23 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             if (reader.Read())
             {
                 string columnName="";
-                if (relation == "1")
+                if (relation == RelationType.IndirectSuperior)
                 {
                     columnName = "iIndirectSuperiorPwoer";
                 }
-                if (relation == "2")
+                if (relation == RelationType.Superior)
                 {
                     columnName = "iSuperiorPower";
                 }
-                if (relation == "3")
+                if (relation == RelationType.Homopolarity)
                 {
                     columnName = "iHomopolarityPower";
                 }
-                if (relation == "4")
+                if (relation == RelationType.Self)
                 {
                     columnName = "iSelfPower";
                 }
-                if (relation == "5")
+                if (relation == RelationType.Junior)
                 {
                     columnName = "iJuniorPower";
                 }

@@ -46,7 +46,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                     //如果是个人量表则继续判断个人量表是属于哪种过程视图类型
                     //如果个人量表没有指标加权的指标，则过程视图类型返回0
 
-                    if (strTableType == "1")
+                    if (strTableType == CheckType.PersonCheck)
                     {
                         strSQL = string.Format("select 1 from hr_pf_tableIndex where fk_pk_hr_pf_pftable={0} and rIndexType=1",
                            DataChecker.QuotedStr(tableId));
@@ -100,7 +100,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 {
                     case "0"://个人-结果考评流程
 
-                        if(tableType=="1")//个人的
+                        if(tableType==CheckType.PersonCheck)//个人的
                         {
                             strSQL = string.Format(@"select 
 a.pk_hr_v_pf_PsnAllCaprocview as mainKey,a.rPerson,b.cPsn_name,c.cDepName,d.vjobname,
@@ -144,7 +144,7 @@ DataChecker.QuotedStr(principal), DataChecker.QuotedStr(tableId));
                         }
                         break;
                     case "1"://个人-目标考评
-                        if (tableType == "1")
+                        if (tableType == CheckType.PersonCheck)
                         {
                             strSQL = string.Format(@"select 
 a.PK_hr_v_pf_psncomprocview as mainKey,a.rPerson,b.cPsn_name,c.cDepName,d.vjobname,
@@ -207,7 +207,7 @@ DataChecker.QuotedStr(principal), DataChecker.QuotedStr(tableId));
                         break;
                     case "2":
                         //个人摘要流程
-                        if (tableType == "1")
+                        if (tableType == CheckType.PersonCheck)
                         {
                             strSQL = string.Format(@"select 
 a.pk_hr_v_pf_psnsumprocview as mainKey,a.rPerson,b.cPsn_name,c.cDepName,d.vjobname,
@@ -279,7 +279,7 @@ DataChecker.QuotedStr(principal), DataChecker.QuotedStr(tableId));
 
                 int[] resultArray=new int[2];
                 string strSQL="";
-                if (tableType == "1")
+                if (tableType == CheckType.PersonCheck)
                 {
                     strSQL = string.Format(@"select count(bSubmitState),isnull(sum(cast(isnull(bSubmitState,0) as int)),0) from hr_pf_wordscore as a,hr_pf_checkobject as b 
                 where a.cPsn_num=b.rPerson and a.fk_pk_hr_pf_pftable = b.fk_pk_hr_pf_pftable and b.pk_hr_pf_checkobject={0} and b.bReleaseState=1",

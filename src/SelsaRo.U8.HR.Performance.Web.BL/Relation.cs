@@ -45,19 +45,19 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 		/// 获得被设置为权重的关系
 		/// </summary>
 		public static ArrayList GetRelationsUsered(string tableId,string index){
-			ArrayList releationList = new ArrayList();
+			ArrayList relationList = new ArrayList();
 			
 			string cmdText = string.Format("SELECT * FROM hr_pf_TableIndex WHERE fk_PK_hr_pf_PfTable={0} AND rStandard={1}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index));
 			SqlDataReader reader = SqlDb.GetDataReader(cmdText);
 			if(reader.Read()){
-				if(SqlDb.IsNum(reader["nIndirectSupPower"])) releationList.Add(new Relation("1"));
-				if(SqlDb.IsNum(reader["nSuperiorPower"])) 	 releationList.Add(new Relation("2"));
-				if(SqlDb.IsNum(reader["nHomopolarityPower"]))releationList.Add(new Relation("3"));
-				if(SqlDb.IsNum(reader["nSelfPower"]))		 releationList.Add(new Relation("4"));
-				if(SqlDb.IsNum(reader["nJuniorPower"])) 	 releationList.Add(new Relation("5"));
+				if(SqlDb.IsNum(reader["nIndirectSupPower"])) relationList.Add(new Relation(RelationType.IndirectSuperior));
+				if(SqlDb.IsNum(reader["nSuperiorPower"])) 	 relationList.Add(new Relation(RelationType.Superior));
+				if(SqlDb.IsNum(reader["nHomopolarityPower"]))relationList.Add(new Relation(RelationType.Homopolarity));
+				if(SqlDb.IsNum(reader["nSelfPower"]))		 relationList.Add(new Relation(RelationType.Self));
+				if(SqlDb.IsNum(reader["nJuniorPower"])) 	 relationList.Add(new Relation(RelationType.Junior));
 			}
 			reader.Close();
-			return releationList;
+			return relationList;
 		}
 		/// <summary>
 		/// 获得对应权重
@@ -73,19 +73,19 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 				cmdText = string.Format("SELECT * FROM hr_pf_TableIndex WHERE fk_PK_hr_pf_PfTable={0} AND rStandard={1}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index));
 				reader = SqlDb.GetDataReader(cmdText);
 				if(reader.Read()){
-					if(relation=="1"){
+					if(relation==RelationType.IndirectSuperior){
 						if(SqlDb.IsNum(reader["nIndirectSupPower"]))	power= Convert.ToSingle(reader["nIndirectSupPower"]);
 						else throw new Exception("考评关系【"+relation+"】没有权重");
-					}else if(relation=="2"){
+					}else if(relation==RelationType.Superior){
 						if(SqlDb.IsNum(reader["nSuperiorPower"]))		power= Convert.ToSingle(reader["nSuperiorPower"]);
 						else throw new Exception("考评关系【"+relation+"】没有权重");
-					}else if(relation=="3"){
+					}else if(relation==RelationType.Homopolarity){
 						if(SqlDb.IsNum(reader["nHomopolarityPower"]))	power= Convert.ToSingle(reader["nHomopolarityPower"]);
 						else throw new Exception("考评关系【"+relation+"】没有权重");
-					}else if(relation=="4"){
+					}else if(relation==RelationType.Self){
 						if(SqlDb.IsNum(reader["nSelfPower"]))			power= Convert.ToSingle(reader["nSelfPower"]);
 						else throw new Exception("考评关系【"+relation+"】没有权重");
-					}else if(relation=="5"){
+					}else if(relation==RelationType.Junior){
 						if(SqlDb.IsNum(reader["nJuniorPower"]))			power= Convert.ToSingle(reader["nJuniorPower"]);
 						else throw new Exception("考评关系【"+relation+"】没有权重");
 					}else{

@@ -44,7 +44,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 			float indexScore = 0, obtainScore;
 			string checker, relation;
 			string cmdText;
-			if(tableType=="1"){
+			if(tableType==CheckType.PersonCheck){
 				cmdText = string.Format("SELECT * FROM hr_pf_EVGrade WHERE fk_PK_hr_pf_PfTable={0} AND fk_PK_hr_pf_Indexes={1} AND rPersonChecked={2}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index),SqlDb.QuotedStr(checkee));
 			}else{
 				cmdText = string.Format("SELECT * FROM hr_pf_EVGrade WHERE fk_PK_hr_pf_PfTable={0} AND fk_PK_hr_pf_Indexes={1} AND cDepCode={2}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index),SqlDb.QuotedStr(checkee));				
@@ -111,7 +111,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 				throw new Exception("在量表["+tableId+"]中未找到指标["+index+"]");
 			}
 			SqlDataReader reader2;
-			if(tableType=="1"){
+			if(tableType==CheckType.PersonCheck){
 				cmdText = string.Format("SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND fk_PK_hr_pf_Indexes={1} AND rPersonChecked={2} AND rCheckRelation={3} AND rCheckPerson={4}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index),SqlDb.QuotedStr(checkee),SqlDb.QuotedStr(relation),SqlDb.QuotedStr(checker));
 			}else{
 				cmdText = string.Format("SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND fk_PK_hr_pf_Indexes={1} AND cDepCode={2} AND rCheckRelation={3} AND rCheckPerson={4}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index),SqlDb.QuotedStr(checkee),SqlDb.QuotedStr(relation),SqlDb.QuotedStr(checker));				
@@ -135,7 +135,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 
 			CheckObject checkObject = new CheckObject(tableId,tableType,checkee);
 			if(!checkObject.bReleaseState)	throw new Exception("还没有为考评对象【"+checkObject.ObjectName+"】指定考评人");	
-			if(tableType=="1"){
+			if(tableType==CheckType.PersonCheck){
 				cmdText = string.Format("SELECT rCheckPerson,bSubmitState FROM hr_pf_WordScore WHERE fk_PK_hr_pf_PfTable={0} AND cPsn_Num={1}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(checkee));
 			}else{
 				cmdText = string.Format("SELECT rCheckPerson,bSubmitState FROM hr_pf_WordScore WHERE fk_PK_hr_pf_PfTable={0} AND cDepCode={1}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(checkee));

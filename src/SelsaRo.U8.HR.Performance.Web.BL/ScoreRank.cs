@@ -176,7 +176,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL{
 		/// <param name="checkee">被考人评</param>
 		public static ScoreMode GetScoreMode(string tableId,string tableType, string index, string checkee){
 			string cmdText="";
-			if(tableType=="1"){
+			if(tableType==CheckType.PersonCheck){
 				cmdText = string.Format("SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND fk_PK_hr_pf_Indexes={1} AND rPersonChecked={2}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index),SqlDb.QuotedStr(checkee));
 			}else{
 				cmdText = string.Format("SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable={0} AND fk_PK_hr_pf_Indexes={1} AND cDepCode={2}",SqlDb.QuotedStr(tableId),SqlDb.QuotedStr(index),SqlDb.QuotedStr(checkee));			

@@ -81,7 +81,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
                 strTitle= string.Format("【{0}——{1}】评价通知！",table.Plan.vPlanName,table.vMeasureTableName);
 
-                if (tableType == "1")
+                if (tableType == CheckType.PersonCheck)
                 {
                     Person person=new Person(checkee,this.UserSession);
                     strMsg=string.Format("【{0}——{1}】评价 \n 请登录绩效评价系统对【{2}】进行绩效评价。",
@@ -174,7 +174,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 
                 strTitle = string.Format("【{0}——{1}】评价通知！", table.Plan.vPlanName, table.vMeasureTableName);
 
-                if (tableType == "1")
+                if (tableType == CheckType.PersonCheck)
                 {
 
                     Person person = new Person(checkee, this.UserSession);

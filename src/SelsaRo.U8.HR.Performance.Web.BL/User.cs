@@ -88,7 +88,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
         //判断是否对应某个被考核人的部门经理
         public static bool IsDptCheckPsn(string tableId,string user)
         {
-            foreach (CheckObject checkObj in CheckObject.GetCheckObjectList(tableId, "2"))
+            foreach (CheckObject checkObj in CheckObject.GetCheckObjectList(tableId, CheckType.DepartmentCheck))
             {
                 if (checkObj.rDptCheckPsn == user) return true;
             }

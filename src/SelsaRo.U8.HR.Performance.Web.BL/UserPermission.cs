@@ -24,7 +24,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
             string sqlStr;
             DataList sl = new DataList();
 
-            if (_TableType == "1")
+            if (_TableType == CheckType.PersonCheck)
             {
                 sqlStr = "SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable=@tableId AND rPersonChecked=@checkee AND rCheckPerson=@user";
             }
@@ -64,7 +64,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 PlanPermission tp = new PlanPermission(_TableId);
                 foreach (string permit in tp.GetPermission(relation))
                 {
-                    if (_TableType == "1")
+                    if (_TableType == CheckType.PersonCheck)
                     {
                         sqlStr = "SELECT * FROM hr_pf_TableDetail WHERE fk_PK_hr_pf_PfTable=@tableId AND rPersonChecked=@checkee AND rCheckRelation=@relation";
                     }

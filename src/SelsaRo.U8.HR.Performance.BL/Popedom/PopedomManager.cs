@@ -113,7 +113,7 @@ namespace SelsaRo.U8.HR.Performance.BL.Popedom
 			foreach (DataRow row in SqlDb.GetDataTable(strSql).Rows)
 			{
 				string checkee = row["rPerson"] == DBNull.Value || row["rPerson"].ToString() == "" ? row["cDepCode"].ToString() : row["rPerson"].ToString();
-				RoleType role = row["rCheckRelation"].ToString() == "4" ? RoleType.被评价人 : RoleType.评价人;
+				RoleType role = row["rCheckRelation"].ToString() == RelationType.Self ? RoleType.被评价人 : RoleType.评价人;
 				coll.Add(new UserDataAccessPopedomItem(dataStatus, row["rCheckPerson"].ToString(), role, checkee));
 			}
 			return coll;
