@@ -280,7 +280,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
                 totalPower += v;
             }
 
-            totalPower = ( float) Math.Round( ( double) totalPower, 2);
+            totalPower = ( float) Math.Round( totalPower, 2);
             if ( totalPower != 1)
             {
                 string msg = string.Format( "考评指标【{0}】各考评关系的权重和不等于1！", indexName);

@@ -375,7 +375,7 @@ namespace SelsaRo.U8.HR.Performance.Web.BL
 				}
 				else
 				{
-					drTemp["nPower"] = (float)1 - powerTotal;
+					drTemp["nPower"] = 1 - powerTotal;
 				}
 			} 
 		}
